@@ -1,0 +1,862 @@
+// Stand-in for SQL Server (part of the maker's DataSource stand-in): turns the T-SQL syntax tree of
+// Microsoft.SqlServer.TransactSql.ScriptDom into SQLite SQL text. T-SQL variables become SQLite
+// parameters; what SQLite lacks is done by the functions of TSqlFunctions.cs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
+
+namespace COSystemLib
+{
+    internal sealed class TSqlTranslator
+    {
+        readonly TSqlFrame frame;
+
+        /// <summary>Parameter names used in the SQL text (@p0, @p1...) and what they stand for
+        /// (a variable "@x", a global "@@identity" or "error_message").</summary>
+        public readonly List<string> Params = new List<string>();
+        /// <summary>Result column name → T-SQL type, for expression columns whose type is known.</summary>
+        public readonly Dictionary<string, string> Hints = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>Variables assigned by a SELECT @v = ... or an UPDATE ... SET @v = ..., in column order.</summary>
+        public readonly List<string> Assigned = new List<string>();
+
+        int unnamed;
+        // APPLY (SELECT name = expr) tables of the queries being translated: alias → column → SQL.
+        readonly List<Dictionary<string, List<KeyValuePair<string, string>>>> applies = new List<Dictionary<string, List<KeyValuePair<string, string>>>>();
+
+        public TSqlTranslator(TSqlFrame frame) { this.frame = frame; }
+
+        static TSqlException Unsupported(TSqlFragment f)
+        {
+            return new TSqlException("The SQL Server stand-in does not support " + f.GetType().Name + ": " + Text(f), 50000);
+        }
+
+        public static string Text(TSqlFragment f)
+        {
+            if (f == null || f.ScriptTokenStream == null) return "";
+            var sb = new StringBuilder();
+            for (int i = f.FirstTokenIndex; i <= f.LastTokenIndex && i >= 0; i++) sb.Append(f.ScriptTokenStream[i].Text);
+            return sb.ToString();
+        }
+
+        public static string Q(string name) { return "[" + name.Replace("]", "") + "]"; }
+
+        public static string Lit(string s) { return "'" + s.Replace("'", "''") + "'"; }
+
+        string Param(string key)
+        {
+            int i = Params.IndexOf(key);
+            if (i < 0) { Params.Add(key); i = Params.Count - 1; }
+            return "@p" + i;
+        }
+
+        // ---------------------------------------------------------------- tables
+
+        public string TableName(SchemaObjectName name)
+        {
+            string b = name.BaseIdentifier.Value;
+            if (b.StartsWith("@")) return Q(frame.TableVariable(b));
+            return Q(b);
+        }
+
+        /// <summary>The SQLite name of a table given by name, for schema look-ups.</summary>
+        public string PlainTableName(SchemaObjectName name)
+        {
+            string b = name.BaseIdentifier.Value;
+            return b.StartsWith("@") ? frame.TableVariable(b) : b;
+        }
+
+        sealed class Source { public string Alias; public string Table; public bool IsApply; }
+
+        string From(FromClause from, List<Source> sources)
+        {
+            if (from == null) return "";
+            return " FROM " + string.Join(", ", from.TableReferences.Select(t => Table(t, sources)));
+        }
+
+        string Table(TableReference t, List<Source> sources)
+        {
+            var named = t as NamedTableReference;
+            if (named != null)
+            {
+                string alias = named.Alias != null ? named.Alias.Value : null;
+                sources.Add(new Source { Alias = alias ?? named.SchemaObject.BaseIdentifier.Value, Table = PlainTableName(named.SchemaObject) });
+                return TableName(named.SchemaObject) + (alias != null ? " AS " + Q(alias) : "");
+            }
+            var tv = t as VariableTableReference;
+            if (tv != null)
+            {
+                string alias = tv.Alias != null ? tv.Alias.Value : tv.Variable.Name;
+                sources.Add(new Source { Alias = alias, Table = frame.TableVariable(tv.Variable.Name) });
+                return Q(frame.TableVariable(tv.Variable.Name)) + " AS " + Q(alias);
+            }
+            var qj = t as QualifiedJoin;
+            if (qj != null)
+            {
+                string kind;
+                switch (qj.QualifiedJoinType)
+                {
+                    case QualifiedJoinType.LeftOuter: kind = " LEFT JOIN "; break;
+                    case QualifiedJoinType.RightOuter: kind = " RIGHT JOIN "; break;
+                    case QualifiedJoinType.FullOuter: kind = " FULL JOIN "; break;
+                    default: kind = " JOIN "; break;
+                }
+                string left = Table(qj.FirstTableReference, sources);
+                string right = Table(qj.SecondTableReference, sources);
+                return left + kind + right + " ON " + Bool(qj.SearchCondition);
+            }
+            var uj = t as UnqualifiedJoin;
+            if (uj != null)
+            {
+                string left = Table(uj.FirstTableReference, sources);
+                if (uj.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin)
+                    return left + " CROSS JOIN " + Table(uj.SecondTableReference, sources);
+                // APPLY of (SELECT name = expr, ...) without FROM: one row per left row, its columns are expressions
+                // over the left side; they are put in place of the references to them.
+                var dt = uj.SecondTableReference as QueryDerivedTable;
+                var spec = dt != null ? dt.QueryExpression as QuerySpecification : null;
+                if (spec == null || spec.FromClause != null || spec.WhereClause != null)
+                    throw Unsupported(uj);
+                var cols = new List<KeyValuePair<string, string>>();
+                foreach (var e in spec.SelectElements)
+                {
+                    var se = e as SelectScalarExpression;
+                    if (se == null) throw Unsupported(e);
+                    string name = se.ColumnName != null ? se.ColumnName.Value : ColumnNameOf(se.Expression);
+                    cols.Add(new KeyValuePair<string, string>(name ?? "Column" + (cols.Count + 1), "(" + Scalar(se.Expression) + ")"));
+                }
+                applies[applies.Count - 1][dt.Alias.Value] = cols;
+                sources.Add(new Source { Alias = dt.Alias.Value, IsApply = true });
+                return left;
+            }
+            var qd = t as QueryDerivedTable;
+            if (qd != null)
+            {
+                string alias = qd.Alias != null ? qd.Alias.Value : "__d" + unnamed++;
+                sources.Add(new Source { Alias = alias });
+                string q = Query(qd.QueryExpression, false);
+                if (qd.Columns != null && qd.Columns.Count > 0)
+                    return "(WITH [__d](" + string.Join(", ", qd.Columns.Select(c => Q(c.Value))) + ") AS (" + q + ") SELECT * FROM [__d]) AS " + Q(alias);
+                return "(" + q + ") AS " + Q(alias);
+            }
+            var inl = t as InlineDerivedTable;
+            if (inl != null)
+            {
+                sources.Add(new Source { Alias = inl.Alias.Value });
+                string rows = string.Join(", ", inl.RowValues.Select(r => "(" + string.Join(", ", r.ColumnValues.Select(Scalar)) + ")"));
+                return "(WITH [__d](" + string.Join(", ", inl.Columns.Select(c => Q(c.Value))) + ") AS (VALUES " + rows + ") SELECT * FROM [__d]) AS " + Q(inl.Alias.Value);
+            }
+            var jp = t as JoinParenthesisTableReference;
+            if (jp != null) return Table(jp.Join, sources);
+            throw Unsupported(t);
+        }
+
+        static string ColumnNameOf(ScalarExpression e)
+        {
+            var c = e as ColumnReferenceExpression;
+            if (c != null && c.ColumnType == ColumnType.Regular && c.MultiPartIdentifier != null)
+                return c.MultiPartIdentifier.Identifiers.Last().Value;
+            return null;
+        }
+
+        // ---------------------------------------------------------------- queries
+
+        /// <summary>A query expression as SQLite SELECT text. top: the statement's own result (names and hints recorded).</summary>
+        public string Query(QueryExpression q, bool top)
+        {
+            var spec = q as QuerySpecification;
+            if (spec != null) return Spec(spec, top, null);
+            var bin = q as BinaryQueryExpression;
+            if (bin != null)
+            {
+                string op = bin.BinaryQueryExpressionType == BinaryQueryExpressionType.Union ? (bin.All ? " UNION ALL " : " UNION ")
+                    : bin.BinaryQueryExpressionType == BinaryQueryExpressionType.Except ? " EXCEPT " : " INTERSECT ";
+                string sql = Part(bin.FirstQueryExpression, top) + op + Part(bin.SecondQueryExpression, false);
+                return sql + OrderBy(bin.OrderByClause) + Offset(bin.OffsetClause, null);
+            }
+            var par = q as QueryParenthesisExpression;
+            if (par != null)
+                return "SELECT * FROM (" + Query(par.QueryExpression, top) + ")" + OrderBy(par.OrderByClause) + Offset(par.OffsetClause, null);
+            throw Unsupported(q);
+        }
+
+        string Part(QueryExpression q, bool top)
+        {
+            var spec = q as QuerySpecification;
+            if (spec != null && spec.TopRowFilter == null && spec.OrderByClause == null && spec.OffsetClause == null) return Spec(spec, top, null);
+            return "SELECT * FROM (" + Query(q, top) + ")";
+        }
+
+        string Spec(QuerySpecification s, bool top, string selectList)
+        {
+            applies.Add(new Dictionary<string, List<KeyValuePair<string, string>>>(StringComparer.OrdinalIgnoreCase));
+            try
+            {
+                var sources = new List<Source>();
+                string from = From(s.FromClause, sources);
+                var sb = new StringBuilder("SELECT ");
+                if (s.UniqueRowFilter == UniqueRowFilter.Distinct) sb.Append("DISTINCT ");
+                sb.Append(selectList ?? SelectList(s.SelectElements, sources, top));
+                sb.Append(from);
+                if (s.WhereClause != null) sb.Append(" WHERE ").Append(Bool(s.WhereClause.SearchCondition));
+                if (s.GroupByClause != null)
+                    sb.Append(" GROUP BY ").Append(string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g =>
+                    {
+                        var eg = g as ExpressionGroupingSpecification;
+                        if (eg == null) throw Unsupported(g);
+                        return Scalar(eg.Expression);
+                    })));
+                if (s.HavingClause != null) sb.Append(" HAVING ").Append(Bool(s.HavingClause.SearchCondition));
+                sb.Append(OrderBy(s.OrderByClause));
+                sb.Append(Offset(s.OffsetClause, s.TopRowFilter));
+                return sb.ToString();
+            }
+            finally { applies.RemoveAt(applies.Count - 1); }
+        }
+
+        string SelectList(IList<SelectElement> elements, List<Source> sources, bool top)
+        {
+            var parts = new List<string>();
+            foreach (var e in elements)
+            {
+                var star = e as SelectStarExpression;
+                if (star != null)
+                {
+                    var cur = applies[applies.Count - 1];
+                    if (star.Qualifier != null)
+                    {
+                        string q = star.Qualifier.Identifiers.Last().Value;
+                        List<KeyValuePair<string, string>> cols;
+                        if (cur.TryGetValue(q, out cols)) parts.AddRange(cols.Select(c => c.Value + " AS " + Q(c.Key)));
+                        else parts.Add(Q(q) + ".*");
+                    }
+                    else if (cur.Count == 0) parts.Add("*");
+                    else
+                        foreach (var src in sources)
+                        {
+                            if (src.IsApply) parts.AddRange(cur[src.Alias].Select(c => c.Value + " AS " + Q(c.Key)));
+                            else parts.Add(Q(src.Alias) + ".*");
+                        }
+                    continue;
+                }
+                var sc = e as SelectScalarExpression;
+                if (sc != null)
+                {
+                    string name = sc.ColumnName != null ? sc.ColumnName.Value : ColumnNameOf(sc.Expression);
+                    if (name == null) name = "Column" + (++unnamed);
+                    if (top)
+                    {
+                        string hint = Hint(sc.Expression);
+                        if (hint != null) Hints[name] = hint;
+                    }
+                    parts.Add(Scalar(sc.Expression) + " AS " + Q(name));
+                    continue;
+                }
+                var sv = e as SelectSetVariable;
+                if (sv != null && top)
+                {
+                    string value = Scalar(sv.Expression);
+                    if (sv.AssignmentKind != AssignmentKind.Equals) value = Compound(sv.AssignmentKind, Param(sv.Variable.Name.ToLowerInvariant()), value);
+                    frame.CheckVariable(sv.Variable.Name);
+                    Assigned.Add(sv.Variable.Name);
+                    parts.Add(value + " AS [__v" + Assigned.Count + "]");
+                    continue;
+                }
+                throw Unsupported(e);
+            }
+            return string.Join(", ", parts);
+        }
+
+        static string Compound(AssignmentKind kind, string left, string right)
+        {
+            switch (kind)
+            {
+                case AssignmentKind.AddEquals: return "tsql_add(" + left + ", " + right + ")";
+                case AssignmentKind.SubtractEquals: return "(" + left + " - " + right + ")";
+                case AssignmentKind.MultiplyEquals: return "(" + left + " * " + right + ")";
+                case AssignmentKind.DivideEquals: return "(" + left + " / " + right + ")";
+                default: return right;
+            }
+        }
+
+        string OrderBy(OrderByClause o)
+        {
+            if (o == null) return "";
+            return " ORDER BY " + string.Join(", ", o.OrderByElements.Select(e =>
+                Scalar(e.Expression) + (e.SortOrder == SortOrder.Descending ? " DESC" : "")));
+        }
+
+        string Offset(OffsetClause o, TopRowFilter top)
+        {
+            if (o != null) return " LIMIT " + Scalar(o.FetchExpression) + " OFFSET " + Scalar(o.OffsetExpression);
+            if (top != null)
+            {
+                if (top.Percent || top.WithTies) throw Unsupported(top);
+                return " LIMIT " + Scalar(top.Expression);
+            }
+            return "";
+        }
+
+        /// <summary>A subquery with FOR XML (AUTO, RAW or PATH): the concatenated XML text.</summary>
+        string ForXml(QuerySpecification s, XmlForClause x)
+        {
+            string mode = "auto", row = null;
+            bool typed = false;
+            foreach (var o in x.Options)
+            {
+                if (o.OptionKind == XmlForClauseOptions.Auto) mode = "auto";
+                else if (o.OptionKind == XmlForClauseOptions.Raw) { mode = "raw"; row = o.Value != null ? o.Value.Value : "row"; }
+                else if (o.OptionKind == XmlForClauseOptions.Path) { mode = "path"; row = o.Value != null ? o.Value.Value : "row"; }
+                else if (o.OptionKind == XmlForClauseOptions.Type) typed = true;
+                else if (o.OptionKind != XmlForClauseOptions.ElementsXsiNil) { }
+            }
+            applies.Add(new Dictionary<string, List<KeyValuePair<string, string>>>(StringComparer.OrdinalIgnoreCase));
+            var sources = new List<Source>();
+            string piece;
+            try
+            {
+                From(s.FromClause, sources);
+                var attrs = new List<string>();
+                var content = new List<string>();
+                string element = null;
+                foreach (var e in s.SelectElements)
+                {
+                    var sc = e as SelectScalarExpression;
+                    if (sc == null) throw Unsupported(e);
+                    string name = sc.ColumnName != null ? sc.ColumnName.Value : ColumnNameOf(sc.Expression);
+                    string v = Scalar(sc.Expression);
+                    if (mode == "path")
+                    {
+                        if (name != null && name.StartsWith("@")) attrs.Add("tsql_xattr(" + Lit(name.Substring(1)) + ", " + v + ")");
+                        else if (name == null || name == "text()" || name == "data()" || name == "*") content.Add("tsql_xelem('', " + v + ")");
+                        else content.Add("tsql_xelem(" + Lit(name) + ", " + v + ")");
+                    }
+                    else
+                    {
+                        if (mode == "auto" && element == null) element = AutoElement(sc.Expression, sources);
+                        attrs.Add("tsql_xattr(" + Lit(name ?? "Column" + (attrs.Count + 1)) + ", " + v + ")");
+                    }
+                }
+                if (mode == "auto") row = element ?? (sources.Count > 0 ? sources[0].Alias : "row");
+                if (string.IsNullOrEmpty(row)) piece = content.Count == 0 ? "''" : string.Join(" || ", content);
+                else if (content.Count == 0) piece = "'<" + row + "' || " + (attrs.Count == 0 ? "''" : string.Join(" || ", attrs)) + " || '/>'";
+                else piece = "'<" + row + "' || " + (attrs.Count == 0 ? "''" : string.Join(" || ", attrs)) + " || '>' || " + string.Join(" || ", content) + " || '</" + row + ">'";
+            }
+            finally { applies.RemoveAt(applies.Count - 1); }
+            string inner = Spec(s, false, piece + " AS [__x]");
+            string sql = "(SELECT group_concat([__x], '') FROM (" + inner + "))";
+            return sql;
+        }
+
+        /// <summary>FOR XML AUTO names the element after the alias of the table of the first column.</summary>
+        string AutoElement(ScalarExpression e, List<Source> sources)
+        {
+            var c = e as ColumnReferenceExpression;
+            if (c == null || c.MultiPartIdentifier == null) return null;
+            var ids = c.MultiPartIdentifier.Identifiers;
+            if (ids.Count >= 2) return ids[ids.Count - 2].Value;
+            string col = ids[0].Value;
+            foreach (var src in sources)
+                if (src.Table != null && frame.Session.Columns(src.Table).Any(k => k.Name.Equals(col, StringComparison.OrdinalIgnoreCase)))
+                    return src.Alias;
+            return null;
+        }
+
+        // ---------------------------------------------------------------- conditions
+
+        public string Bool(BooleanExpression b)
+        {
+            var cmp = b as BooleanComparisonExpression;
+            if (cmp != null)
+            {
+                string op;
+                switch (cmp.ComparisonType)
+                {
+                    case BooleanComparisonType.Equals: op = " = "; break;
+                    case BooleanComparisonType.NotEqualToBrackets: case BooleanComparisonType.NotEqualToExclamation: op = " <> "; break;
+                    case BooleanComparisonType.GreaterThan: op = " > "; break;
+                    case BooleanComparisonType.LessThan: op = " < "; break;
+                    case BooleanComparisonType.GreaterThanOrEqualTo: case BooleanComparisonType.NotLessThan: op = " >= "; break;
+                    case BooleanComparisonType.LessThanOrEqualTo: case BooleanComparisonType.NotGreaterThan: op = " <= "; break;
+                    default: throw Unsupported(b);
+                }
+                return Scalar(cmp.FirstExpression) + op + Scalar(cmp.SecondExpression);
+            }
+            var bin = b as BooleanBinaryExpression;
+            if (bin != null)
+                return Bool(bin.FirstExpression) + (bin.BinaryExpressionType == BooleanBinaryExpressionType.And ? " AND " : " OR ") + Bool(bin.SecondExpression);
+            var not = b as BooleanNotExpression;
+            if (not != null) return "NOT (" + Bool(not.Expression) + ")";
+            var par = b as BooleanParenthesisExpression;
+            if (par != null) return "(" + Bool(par.Expression) + ")";
+            var isnull = b as BooleanIsNullExpression;
+            if (isnull != null) return Scalar(isnull.Expression) + (isnull.IsNot ? " IS NOT NULL" : " IS NULL");
+            var tern = b as BooleanTernaryExpression;
+            if (tern != null)
+                return Scalar(tern.FirstExpression) + (tern.TernaryExpressionType == BooleanTernaryExpressionType.NotBetween ? " NOT BETWEEN " : " BETWEEN ")
+                    + Scalar(tern.SecondExpression) + " AND " + Scalar(tern.ThirdExpression);
+            var inp = b as InPredicate;
+            if (inp != null)
+            {
+                string list = inp.Subquery != null ? Query(inp.Subquery.QueryExpression, false) : string.Join(", ", inp.Values.Select(Scalar));
+                return Scalar(inp.Expression) + (inp.NotDefined ? " NOT IN (" : " IN (") + list + ")";
+            }
+            var like = b as LikePredicate;
+            if (like != null)
+                return Scalar(like.FirstExpression) + (like.NotDefined ? " NOT LIKE " : " LIKE ") + Scalar(like.SecondExpression)
+                    + (like.EscapeExpression != null ? " ESCAPE " + Scalar(like.EscapeExpression) : "");
+            var ex = b as ExistsPredicate;
+            if (ex != null) return "EXISTS (" + Query(ex.Subquery.QueryExpression, false) + ")";
+            var sub = b as SubqueryComparisonPredicate;
+            if (sub != null && sub.ComparisonType == BooleanComparisonType.Equals && sub.SubqueryComparisonPredicateType != SubqueryComparisonPredicateType.All)
+                return Scalar(sub.Expression) + " IN (" + Query(sub.Subquery.QueryExpression, false) + ")";
+            throw Unsupported(b);
+        }
+
+        // ---------------------------------------------------------------- expressions
+
+        /// <summary>The T-SQL type of an expression when it is plain to see (CAST, CONVERT, COUNT...).</summary>
+        static string Hint(ScalarExpression e)
+        {
+            var cast = e as CastCall;
+            if (cast != null) return TypeText(cast.DataType);
+            var conv = e as ConvertCall;
+            if (conv != null) return TypeText(conv.DataType);
+            var f = e as FunctionCall;
+            if (f != null)
+                switch (f.FunctionName.Value.ToLowerInvariant())
+                {
+                    case "count": case "datediff": case "year": case "month": case "day": case "datepart": case "len": case "charindex": case "isnumeric": return "int";
+                    case "row_number": case "rank": case "dense_rank": case "count_big": return "bigint";
+                    case "scope_identity": return "decimal";
+                    case "getdate": case "dateadd": return "datetime";
+                }
+            var g = e as GlobalVariableExpression;
+            if (g != null && g.Name.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) return "decimal";
+            var p = e as ParenthesisExpression;
+            if (p != null) return Hint(p.Expression);
+            return null;
+        }
+
+        public static string TypeText(DataTypeReference t)
+        {
+            var sql = t as SqlDataTypeReference;
+            if (sql != null)
+            {
+                string name = sql.SqlDataTypeOption.ToString().ToLowerInvariant();
+                if (sql.Parameters.Count == 0) return name;
+                return name + "(" + string.Join(",", sql.Parameters.Select(p => p is MaxLiteral ? "max" : p.Value)) + ")";
+            }
+            var user = t as UserDataTypeReference;
+            if (user != null)
+            {
+                string name = user.Name.BaseIdentifier.Value.ToLowerInvariant();
+                if (name == "sysname") return "nvarchar(128)";
+                return name + (user.Parameters.Count == 0 ? "" : "(" + string.Join(",", user.Parameters.Select(p => p is MaxLiteral ? "max" : p.Value)) + ")");
+            }
+            if (t is XmlDataTypeReference) return "xml";
+            return "sql_variant";
+        }
+
+        public string Scalar(ScalarExpression e)
+        {
+            var col = e as ColumnReferenceExpression;
+            if (col != null) return Column(col);
+            var v = e as VariableReference;
+            if (v != null) { frame.CheckVariable(v.Name); return Param(v.Name.ToLowerInvariant()); }
+            var g = e as GlobalVariableExpression;
+            if (g != null) return Param(g.Name.ToLowerInvariant());
+            var str = e as StringLiteral;
+            if (str != null) return Lit(str.Value);
+            var i = e as IntegerLiteral;
+            if (i != null) return i.Value;
+            var num = e as NumericLiteral;
+            if (num != null) return num.Value.StartsWith(".") ? "0" + num.Value : num.Value;
+            var real = e as RealLiteral;
+            if (real != null) return real.Value;
+            var money = e as MoneyLiteral;
+            if (money != null) return money.Value.TrimStart('$', '¥', '￥');
+            if (e is NullLiteral) return "NULL";
+            var bin = e as BinaryLiteral;
+            if (bin != null) return "X'" + bin.Value.Substring(2) + "'";
+            var un = e as UnaryExpression;
+            if (un != null)
+                return (un.UnaryExpressionType == UnaryExpressionType.Negative ? "-" : un.UnaryExpressionType == UnaryExpressionType.BitwiseNot ? "~" : "+") + Scalar(un.Expression);
+            var be = e as BinaryExpression;
+            if (be != null)
+            {
+                string a = Scalar(be.FirstExpression), b = Scalar(be.SecondExpression);
+                switch (be.BinaryExpressionType)
+                {
+                    case BinaryExpressionType.Add:
+                        if (IsNumberLiteral(be.FirstExpression) && IsNumberLiteral(be.SecondExpression)) return "(" + a + " + " + b + ")";
+                        return "tsql_add(" + a + ", " + b + ")";
+                    case BinaryExpressionType.Subtract: return "(" + a + " - " + b + ")";
+                    case BinaryExpressionType.Multiply: return "(" + a + " * " + b + ")";
+                    case BinaryExpressionType.Divide: return "(" + a + " / " + b + ")";
+                    case BinaryExpressionType.Modulo: return "(" + a + " % " + b + ")";
+                    case BinaryExpressionType.BitwiseAnd: return "(" + a + " & " + b + ")";
+                    case BinaryExpressionType.BitwiseOr: return "(" + a + " | " + b + ")";
+                    case BinaryExpressionType.BitwiseXor: return "((" + a + " | " + b + ") - (" + a + " & " + b + "))";
+                }
+            }
+            var par = e as ParenthesisExpression;
+            if (par != null) return "(" + Scalar(par.Expression) + ")";
+            var sq = e as ScalarSubquery;
+            if (sq != null)
+            {
+                var spec = sq.QueryExpression as QuerySpecification;
+                var xml = sq.QueryExpression.ForClause as XmlForClause;
+                if (spec != null && xml != null) return ForXml(spec, xml);
+                return "(" + Query(sq.QueryExpression, false) + ")";
+            }
+            var sc = e as SearchedCaseExpression;
+            if (sc != null)
+                return "CASE" + string.Concat(sc.WhenClauses.Select(w => " WHEN " + Bool(w.WhenExpression) + " THEN " + Scalar(w.ThenExpression)))
+                    + (sc.ElseExpression != null ? " ELSE " + Scalar(sc.ElseExpression) : "") + " END";
+            var simple = e as SimpleCaseExpression;
+            if (simple != null)
+                return "CASE " + Scalar(simple.InputExpression) + string.Concat(simple.WhenClauses.Select(w => " WHEN " + Scalar(w.WhenExpression) + " THEN " + Scalar(w.ThenExpression)))
+                    + (simple.ElseExpression != null ? " ELSE " + Scalar(simple.ElseExpression) : "") + " END";
+            var co = e as CoalesceExpression;
+            if (co != null) return "coalesce(" + string.Join(", ", co.Expressions.Select(Scalar)) + ")";
+            var ni = e as NullIfExpression;
+            if (ni != null) return "nullif(" + Scalar(ni.FirstExpression) + ", " + Scalar(ni.SecondExpression) + ")";
+            var iif = e as IIfCall;
+            if (iif != null) return "CASE WHEN " + Bool(iif.Predicate) + " THEN " + Scalar(iif.ThenExpression) + " ELSE " + Scalar(iif.ElseExpression) + " END";
+            var cast = e as CastCall;
+            if (cast != null) return "tsql_convert(" + Scalar(cast.Parameter) + ", " + Lit(TypeText(cast.DataType)) + ", -1)";
+            var conv = e as ConvertCall;
+            if (conv != null) return "tsql_convert(" + Scalar(conv.Parameter) + ", " + Lit(TypeText(conv.DataType)) + ", " + (conv.Style != null ? Scalar(conv.Style) : "-1") + ")";
+            var tcast = e as TryCastCall;
+            if (tcast != null) return "tsql_convert(" + Scalar(tcast.Parameter) + ", " + Lit(TypeText(tcast.DataType)) + ", -1)";
+            var left = e as LeftFunctionCall;
+            if (left != null) return "tsql_left(" + string.Join(", ", left.Parameters.Select(Scalar)) + ")";
+            var right = e as RightFunctionCall;
+            if (right != null) return "tsql_right(" + string.Join(", ", right.Parameters.Select(Scalar)) + ")";
+            var pl = e as ParameterlessCall;
+            if (pl != null)
+            {
+                if (pl.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp) return "tsql_getdate()";
+                return "''";
+            }
+            var f = e as FunctionCall;
+            if (f != null) return Function(f);
+            throw Unsupported(e);
+        }
+
+        static bool IsNumberLiteral(ScalarExpression e)
+        {
+            return e is IntegerLiteral || e is NumericLiteral || e is RealLiteral || e is MoneyLiteral;
+        }
+
+        string Column(ColumnReferenceExpression c)
+        {
+            if (c.ColumnType == ColumnType.Wildcard) return "*";
+            if (c.MultiPartIdentifier == null) throw Unsupported(c);
+            var ids = c.MultiPartIdentifier.Identifiers;
+            string name = ids[ids.Count - 1].Value;
+            string qualifier = ids.Count >= 2 ? ids[ids.Count - 2].Value : null;
+            for (int k = applies.Count - 1; k >= 0; k--)
+                foreach (var a in applies[k])
+                    if (qualifier == null || a.Key.Equals(qualifier, StringComparison.OrdinalIgnoreCase))
+                        foreach (var col in a.Value)
+                            if (col.Key.Equals(name, StringComparison.OrdinalIgnoreCase)) return col.Value;
+            if (qualifier != null && qualifier.StartsWith("@")) qualifier = frame.TableVariable(qualifier);
+            return qualifier != null ? Q(qualifier) + "." + Q(name) : Q(name);
+        }
+
+        string Function(FunctionCall f)
+        {
+            string name = f.FunctionName.Value.ToLowerInvariant();
+            var args = f.Parameters;
+            Func<int, string> A = k => Scalar(args[k]);
+            string all = null;
+            if (!(name == "datediff" || name == "dateadd" || name == "datepart" || name == "datename" || name == "object_id")) all = string.Join(", ", args.Select(Scalar));
+
+            var target = f.CallTarget as ExpressionCallTarget;
+            if (target != null)
+            {
+                if (name == "value") return "tsql_xmltext(" + Scalar(target.Expression) + ")";
+                throw Unsupported(f);
+            }
+            if (f.CallTarget != null && !(f.CallTarget is MultiPartIdentifierCallTarget)) throw Unsupported(f);
+
+            if (f.OverClause != null)
+            {
+                var o = f.OverClause;
+                string over = " OVER (";
+                if (o.Partitions != null && o.Partitions.Count > 0) over += "PARTITION BY " + string.Join(", ", o.Partitions.Select(Scalar));
+                if (o.OrderByClause != null) over += OrderBy(o.OrderByClause);
+                over += ")";
+                return name + "(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + all + ")" + over;
+            }
+            switch (name)
+            {
+                case "getdate": case "sysdatetime": case "current_timestamp": return "tsql_getdate()";
+                case "getutcdate": case "sysutcdatetime": return "tsql_getutcdate()";
+                case "isnull": return "ifnull(" + all + ")";
+                case "scope_identity": return Param("scope_identity");
+                case "ident_current": return "(SELECT seq FROM sqlite_sequence WHERE name = " + A(0) + ")";
+                case "error_message": case "error_number": case "error_severity": case "error_state": case "error_line": case "error_procedure":
+                    return Param(name);
+                case "xact_state": return "(CASE WHEN " + Param("@@trancount") + " > 0 THEN 1 ELSE 0 END)";
+                case "len": return "tsql_len(" + all + ")";
+                case "datalength": return "length(CAST(" + A(0) + " AS BLOB))";
+                case "charindex": return "tsql_charindex(" + all + ")";
+                case "substring": return "tsql_substring(" + all + ")";
+                case "left": return "tsql_left(" + all + ")";
+                case "right": return "tsql_right(" + all + ")";
+                case "stuff": return "tsql_stuff(" + all + ")";
+                case "replace": return "tsql_replace(" + all + ")";
+                case "replicate": return "tsql_replicate(" + all + ")";
+                case "space": return "tsql_replicate(' ', " + A(0) + ")";
+                case "reverse": return "tsql_reverse(" + all + ")";
+                case "round": return "tsql_round(" + all + ")";
+                case "newid": return "tsql_newid()";
+                case "concat": return "tsql_concat(" + all + ")";
+                case "str": return "tsql_str(" + all + ")";
+                case "isnumeric": return "tsql_isnumeric(" + all + ")";
+                case "isdate": return "tsql_isdate(" + all + ")";
+                case "ltrim": case "rtrim": case "upper": case "lower": case "abs": case "coalesce": case "nullif":
+                    return name + "(" + all + ")";
+                case "trim": return "trim(" + all + ")";
+                case "ceiling": return "(CASE WHEN " + A(0) + " = CAST(" + A(0) + " AS INTEGER) THEN CAST(" + A(0) + " AS INTEGER) WHEN " + A(0) + " > 0 THEN CAST(" + A(0) + " AS INTEGER) + 1 ELSE CAST(" + A(0) + " AS INTEGER) END)";
+                case "floor": return "(CASE WHEN " + A(0) + " >= 0 OR " + A(0) + " = CAST(" + A(0) + " AS INTEGER) THEN CAST(" + A(0) + " AS INTEGER) ELSE CAST(" + A(0) + " AS INTEGER) - 1 END)";
+                case "sign": return "sign(" + all + ")";
+                case "year": case "month": case "day": return "tsql_datepart('" + name + "', " + A(0) + ")";
+                case "datepart": return "tsql_datepart(" + Lit(DatePart(args[0])) + ", " + A(1) + ")";
+                case "datediff": return "tsql_datediff(" + Lit(DatePart(args[0])) + ", " + A(1) + ", " + A(2) + ")";
+                case "dateadd": return "tsql_dateadd(" + Lit(DatePart(args[0])) + ", " + A(1) + ", " + A(2) + ")";
+                case "count": case "count_big": case "sum": case "max": case "min": case "avg":
+                    return (name == "count_big" ? "count" : name) + "(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + all + ")";
+                case "object_id":
+                    {
+                        var s = args.Count > 0 ? args[0] as StringLiteral : null;
+                        if (s == null) throw Unsupported(f);
+                        return frame.Session.ObjectExists(s.Value) ? "1" : "NULL";
+                    }
+                case "db_name": return "'main'";
+                case "user_name": case "suser_sname": case "host_name": case "app_name": return "''";
+            }
+            throw new TSqlException("'" + f.FunctionName.Value + "' is not a recognized built-in function name.", 195);
+        }
+
+        static string DatePart(ScalarExpression e)
+        {
+            var c = e as ColumnReferenceExpression;
+            if (c != null && c.MultiPartIdentifier != null) return c.MultiPartIdentifier.Identifiers.Last().Value;
+            var s = e as StringLiteral;
+            if (s != null) return s.Value;
+            return Text(e);
+        }
+
+        // ---------------------------------------------------------------- data changes
+
+        /// <summary>A value written into a column of the given type, converted as SQL Server would.</summary>
+        static string Write(string sql, TSqlColumn col)
+        {
+            if (col == null || col.Identity || col.Type.IsText || col.Type.Name == "sql_variant") return sql;
+            return "tsql_convert(" + sql + ", " + Lit(col.TypeText) + ", -1)";
+        }
+
+        TSqlColumn FindColumn(List<TSqlColumn> cols, string name)
+        {
+            return cols.FirstOrDefault(c => c.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        string TargetTable(TableReference target, out string plain, out SchemaObjectName name)
+        {
+            var named = target as NamedTableReference;
+            if (named != null) { name = named.SchemaObject; plain = PlainTableName(named.SchemaObject); return TableName(named.SchemaObject); }
+            var tv = target as VariableTableReference;
+            if (tv != null) { name = null; plain = frame.TableVariable(tv.Variable.Name); return Q(plain); }
+            throw Unsupported(target);
+        }
+
+        /// <summary>The FROM source that an UPDATE or DELETE target names (by alias or by table name).</summary>
+        Source FindTarget(List<Source> sources, SchemaObjectName name, ref string plain, ref string table)
+        {
+            string targetName = name != null ? name.BaseIdentifier.Value : null;
+            Source src = sources.FirstOrDefault(x => !x.IsApply && x.Table != null && targetName != null && x.Alias.Equals(targetName, StringComparison.OrdinalIgnoreCase));
+            if (src != null) { plain = src.Table; table = Q(src.Table); return src; }
+            string p = plain;
+            return sources.FirstOrDefault(x => x.Table != null && x.Table.Equals(p, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public string Insert(InsertSpecification s)
+        {
+            string plain; SchemaObjectName name;
+            string table = TargetTable(s.Target, out plain, out name);
+            var tableCols = frame.Session.Columns(plain);
+            if (tableCols.Count == 0) throw new TSqlException("Invalid object name '" + plain + "'.", 208);
+            List<TSqlColumn> cols = s.Columns.Count > 0
+                ? s.Columns.Select(c =>
+                {
+                    string n = c.MultiPartIdentifier.Identifiers.Last().Value;
+                    var tc = FindColumn(tableCols, n);
+                    if (tc == null) throw new TSqlException("Invalid column name '" + n + "'.", 207);
+                    return tc;
+                }).ToList()
+                : tableCols.Where(c => !c.Identity).ToList();
+            string head = "INSERT INTO " + table + " (" + string.Join(", ", cols.Select(c => Q(c.Name))) + ") ";
+            var values = s.InsertSource as ValuesInsertSource;
+            if (values != null)
+            {
+                if (values.IsDefaultValues) return "INSERT INTO " + table + " DEFAULT VALUES";
+                return head + "VALUES " + string.Join(", ", values.RowValues.Select(r =>
+                {
+                    if (r.ColumnValues.Count != cols.Count)
+                        throw new TSqlException("There are fewer columns in the INSERT statement than values specified in the VALUES clause.", 110);
+                    return "(" + string.Join(", ", r.ColumnValues.Select((v, k) => Write(Scalar(v), cols[k]))) + ")";
+                }));
+            }
+            var select = s.InsertSource as SelectInsertSource;
+            if (select != null)
+            {
+                string q = Query(select.Select, false);
+                var names = Enumerable.Range(0, cols.Count).Select(k => "[__c" + k + "]").ToList();
+                return head + "SELECT " + string.Join(", ", names.Select((n, k) => Write(n, cols[k])))
+                    + " FROM (WITH [__s](" + string.Join(", ", names) + ") AS (" + q + ") SELECT * FROM [__s])";
+            }
+            throw Unsupported(s.InsertSource);
+        }
+
+        /// <summary>UPDATE: the SQLite statement; Assigned and assignSql give the variables set in its SET list.</summary>
+        public string Update(UpdateSpecification s, out string assignSql)
+        {
+            string plain; SchemaObjectName name;
+            string table = TargetTable(s.Target, out plain, out name);
+            applies.Add(new Dictionary<string, List<KeyValuePair<string, string>>>(StringComparer.OrdinalIgnoreCase));
+            try
+            {
+                var sources = new List<Source>();
+                string from = From(s.FromClause, sources);
+                string where = s.WhereClause != null ? Bool(s.WhereClause.SearchCondition) : null;
+                Source src = FindTarget(sources, name, ref plain, ref table);
+                var tableCols = frame.Session.Columns(plain);
+                if (tableCols.Count == 0) throw new TSqlException("Invalid object name '" + plain + "'.", 208);
+                var setCols = new List<string>();
+                var setValues = new List<string>();
+                var assigns = new List<string>();
+                foreach (var clause in s.SetClauses)
+                {
+                    var a = clause as AssignmentSetClause;
+                    if (a == null) throw Unsupported(clause);
+                    string value = Scalar(a.NewValue);
+                    if (a.Column != null)
+                    {
+                        string cn = a.Column.MultiPartIdentifier.Identifiers.Last().Value;
+                        var tc = FindColumn(tableCols, cn);
+                        if (tc == null) throw new TSqlException("Invalid column name '" + cn + "'.", 207);
+                        if (a.AssignmentKind != AssignmentKind.Equals) value = Compound(a.AssignmentKind, Q(tc.Name), value);
+                        setCols.Add(Q(tc.Name));
+                        setValues.Add(Write(value, tc));
+                        if (a.Variable != null) { frame.CheckVariable(a.Variable.Name); Assigned.Add(a.Variable.Name); assigns.Add(Write(value, tc)); }
+                    }
+                    else
+                    {
+                        frame.CheckVariable(a.Variable.Name);
+                        if (a.AssignmentKind != AssignmentKind.Equals) value = Compound(a.AssignmentKind, Param(a.Variable.Name.ToLowerInvariant()), value);
+                        Assigned.Add(a.Variable.Name);
+                        assigns.Add(value);
+                    }
+                }
+                string limit = s.TopRowFilter != null ? Offset(null, s.TopRowFilter) : "";
+                assignSql = null;
+                if (s.FromClause == null)
+                {
+                    if (assigns.Count > 0)
+                        assignSql = "SELECT " + string.Join(", ", assigns) + " FROM " + table + (where != null ? " WHERE " + where : "") + limit;
+                    string w = where;
+                    if (limit.Length > 0) w = "rowid IN (SELECT rowid FROM " + table + (where != null ? " WHERE " + where : "") + limit + ")";
+                    if (setCols.Count == 0) return null;
+                    return "UPDATE " + table + " SET " + string.Join(", ", setCols.Select((c, k) => c + " = " + setValues[k])) + (w != null ? " WHERE " + w : "");
+                }
+                string fw = from + (where != null ? " WHERE (" + where + ")" : "");
+                if (assigns.Count > 0) assignSql = "SELECT " + string.Join(", ", assigns) + fw + limit;
+                if (setCols.Count == 0) return null;
+                string lhs = setCols.Count == 1 ? setCols[0] : "(" + string.Join(", ", setCols) + ")";
+                if (src != null)
+                {
+                    string key = Q(src.Alias) + ".rowid";
+                    return "UPDATE " + table + " AS [__u] SET " + lhs + " = (SELECT " + string.Join(", ", setValues) + fw
+                        + (where != null ? " AND " : " WHERE ") + key + " = [__u].rowid LIMIT 1) WHERE [__u].rowid IN (SELECT " + key + fw + limit + ")";
+                }
+                return "UPDATE " + table + " SET " + lhs + " = (SELECT " + string.Join(", ", setValues) + fw + " LIMIT 1) WHERE EXISTS (SELECT 1" + fw + ")";
+            }
+            finally { applies.RemoveAt(applies.Count - 1); }
+        }
+
+        public string Delete(DeleteSpecification s)
+        {
+            string plain; SchemaObjectName name;
+            string table = TargetTable(s.Target, out plain, out name);
+            applies.Add(new Dictionary<string, List<KeyValuePair<string, string>>>(StringComparer.OrdinalIgnoreCase));
+            try
+            {
+                var sources = new List<Source>();
+                string from = From(s.FromClause, sources);
+                string where = s.WhereClause != null ? Bool(s.WhereClause.SearchCondition) : null;
+                string limit = s.TopRowFilter != null ? Offset(null, s.TopRowFilter) : "";
+                if (s.FromClause == null)
+                {
+                    if (limit.Length > 0) return "DELETE FROM " + table + " WHERE rowid IN (SELECT rowid FROM " + table + (where != null ? " WHERE " + where : "") + limit + ")";
+                    return "DELETE FROM " + table + (where != null ? " WHERE " + where : "");
+                }
+                Source src = FindTarget(sources, name, ref plain, ref table);
+                string fw = from + (where != null ? " WHERE (" + where + ")" : "");
+                if (src != null) return "DELETE FROM " + table + " WHERE rowid IN (SELECT " + Q(src.Alias) + ".rowid" + fw + limit + ")";
+                return "DELETE FROM " + table + " WHERE EXISTS (SELECT 1" + fw + ")";
+            }
+            finally { applies.RemoveAt(applies.Count - 1); }
+        }
+
+        /// <summary>CREATE TABLE (or a table variable): SQLite column definitions; the declared type keeps the T-SQL name.</summary>
+        public string TableDefinition(string table, TableDefinition def, bool temp, out long seed)
+        {
+            seed = 1;
+            var parts = new List<string>();
+            string identity = null;
+            foreach (var c in def.ColumnDefinitions)
+            {
+                string name = c.ColumnIdentifier.Value;
+                if (c.ComputedColumnExpression != null)
+                    throw Unsupported(c);
+                string type = TypeText(c.DataType);
+                var t = TSqlType.Parse(type);
+                var sb = new StringBuilder(Q(name)).Append(' ');
+                if (c.IdentityOptions != null)
+                {
+                    identity = name;
+                    sb.Append("INTEGER PRIMARY KEY AUTOINCREMENT");
+                    if (c.IdentityOptions.IdentitySeed != null) seed = Convert.ToInt64(Scalar(c.IdentityOptions.IdentitySeed));
+                }
+                else
+                {
+                    sb.Append(t.Length == int.MaxValue ? t.Name : type);
+                    foreach (var k in c.Constraints)
+                    {
+                        var n = k as NullableConstraintDefinition;
+                        if (n != null && !n.Nullable) sb.Append(" NOT NULL");
+                        var u = k as UniqueConstraintDefinition;
+                        if (u != null) sb.Append(u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE");
+                    }
+                    if (c.DefaultConstraint != null) sb.Append(" DEFAULT (").Append(Scalar(c.DefaultConstraint.Expression)).Append(')');
+                    if (t.IsText) sb.Append(" COLLATE NOCASE");
+                }
+                parts.Add(sb.ToString());
+            }
+            foreach (var k in def.TableConstraints)
+            {
+                var u = k as UniqueConstraintDefinition;
+                if (u == null) continue;
+                var cols = u.Columns.Select(x => x.Column.MultiPartIdentifier.Identifiers.Last().Value).ToList();
+                if (u.IsPrimaryKey && cols.Count == 1 && cols[0].Equals(identity, StringComparison.OrdinalIgnoreCase)) continue;
+                parts.Add((u.IsPrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", cols.Select(Q)) + ")");
+            }
+            return "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(table) + " (" + string.Join(", ", parts) + ")";
+        }
+    }
+}
