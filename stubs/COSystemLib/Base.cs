@@ -122,13 +122,31 @@ namespace COSystemLib.Base
             Aes aes = Aes.Create();
             using (var sha = SHA256.Create())
             {
-                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["EncryptKey"] ?? ""));
+                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Settings.Get("EncryptKey") ?? ""));
                 aes.Key = hash;
                 byte[] iv = new byte[16];
                 Array.Copy(hash, iv, 16);
                 aes.IV = iv;
             }
             return aes;
+        }
+    }
+
+    /// <summary>
+    /// The program's appSettings, read from its config file directly: once a page's HttpContext is set,
+    /// Mono's ConfigurationManager looks for a web.config instead.
+    /// </summary>
+    public static class Settings
+    {
+        private static KeyValueConfigurationCollection items;
+
+        public static string Get(string key)
+        {
+            if (items == null)
+                items = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
+                    ConfigurationUserLevel.None).AppSettings.Settings;
+            KeyValueConfigurationElement item = items[key];
+            return item == null ? null : item.Value;
         }
     }
 }

@@ -18,10 +18,11 @@ namespace COSystemLib
         /// <summary>The SQLite connection string (e.g. "Data Source=/tmp/x.db"); by default appSettings "ConnectionString".</summary>
         public static string ConnectionString
         {
-            get { return connectionString ?? ConfigurationManager.AppSettings["ConnectionString"]; }
+            get { return connectionString ?? Settings.Get("ConnectionString"); }
             set { connectionString = value; }
         }
 
+        // A procedure's result sets are handed back whatever it RETURNs (as SqlDataAdapter.Fill does); an error drops them.
         /// <summary>Runs the SQL and fills dt from its first result set.</summary>
         public static ReturnCode Query(string sql, ParameterList pl, DataTable dt)
         {
@@ -62,7 +63,7 @@ namespace COSystemLib
         {
             List<DataTable> results;
             ReturnCode rc = Run(null, pl, procName, out results);
-            if (rc.Code > 0 && results.Count > 0 && dt != null) Fill(dt, results[0]);
+            if (results.Count > 0 && dt != null) Fill(dt, results[0]);
             return rc;
         }
 
@@ -70,7 +71,7 @@ namespace COSystemLib
         {
             List<DataTable> results;
             ReturnCode rc = Run(null, pl, procName, out results);
-            if (rc.Code > 0 && ds != null) Fill(ds, results);
+            if (ds != null) Fill(ds, results);
             return rc;
         }
 

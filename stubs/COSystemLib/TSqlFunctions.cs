@@ -5,6 +5,7 @@ using System;
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using Mono.Data.Sqlite;
 
 namespace COSystemLib
@@ -183,7 +184,8 @@ namespace COSystemLib
                 DateTime d;
                 if (style > 0 && v is string && TryDate(v, out d)) s = FormatDate(d, style);
                 else s = ToText(v);
-                int len = t.Length == -1 ? (style < -1 ? int.MaxValue : 30) : t.Length;
+                if (t.Name == "xml") return TSqlXml.Check(s);
+                int len = t.Length == -1 ? (style < -1 || !t.Name.Contains("char") ? int.MaxValue : 30) : t.Length;
                 if (s.Length > len) s = s.Substring(0, len);
                 return s;
             }
@@ -615,15 +617,59 @@ namespace COSystemLib
         }
     }
 
-    /// <summary>xml.value('.', type): the text of the XML, entities resolved.</summary>
-    [SqliteFunction(Name = "tsql_xmltext", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlXmlTextFunction : TSqlFunction
+    /// <summary>The xml type on System.Xml: a value is kept as its text (without the XML declaration); a query
+    /// runs as XPath over the value wrapped in an element __r, which stands for the document node.</summary>
+    internal static class TSqlXml
+    {
+        static readonly Regex Declaration = new Regex(@"^\s*<\?xml[^>]*\?>");
+
+        public static string Check(string text)
+        {
+            text = Declaration.Replace(text, "");
+            Load(text);
+            return text;
+        }
+
+        public static XmlElement Load(string text)
+        {
+            var doc = new XmlDocument();
+            try { doc.LoadXml("<__r>" + Declaration.Replace(text, "") + "</__r>"); }
+            catch (XmlException e) { throw new TSqlException("XML parsing: line " + e.LineNumber + ", character " + e.LinePosition + ", " + e.Message, 9400); }
+            return doc.DocumentElement;
+        }
+
+        /// <summary>The nodes a path selects: from the document (node false) or from the element of a nodes() row.</summary>
+        public static object Evaluate(string xml, string path, bool node)
+        {
+            XmlNode context = Load(xml);
+            if (node) context = context.SelectSingleNode("*");
+            if (context == null) return null;
+            path = Regex.Replace(path, @"(^|[(,|\[\s])/(?=[/\w*@(])", "$1/__r/");
+            try { return context.CreateNavigator().Evaluate(path); }
+            catch (System.Xml.XPath.XPathException e) { throw new TSqlException("XQuery: " + e.Message, 2209); }
+        }
+
+        /// <summary>value(path, type): the path must give one node at most, as SQL Server checks before running it.</summary>
+        public static void CheckSingleton(string path)
+        {
+            path = path.Trim();
+            if (!Regex.IsMatch(path, @"^(\(.*\)\s*\[\s*\d+\s*\]|\.|(\./)?@[\w:]+|(?!text\(|node\()[\w:-]+\(.*\))$", RegexOptions.Singleline))
+                throw new TSqlException("XQuery [value()]: 'value()' requires a singleton (or empty sequence), found operand of type 'xdt:untypedAtomic *'", 2389);
+        }
+    }
+
+    /// <summary>tsql_xvalue(xml, path, type, node): xml.value(path, type); node 1 when xml is a row of nodes().</summary>
+    [SqliteFunction(Name = "tsql_xvalue", Arguments = 4, FuncType = FunctionType.Scalar)]
+    internal sealed class TSqlXmlValueFunction : TSqlFunction
     {
         protected override object Call(object[] a)
         {
             if (N(a[0])) return null;
-            string s = Regex.Replace(S(a[0]), "<[^>]*>", "");
-            return s.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&#x0D;", "\r").Replace("&amp;", "&");
+            object r = TSqlXml.Evaluate(S(a[0]), S(a[1]), L(a[3]) == 1);
+            var nodes = r as System.Xml.XPath.XPathNodeIterator;
+            if (nodes != null) r = nodes.MoveNext() ? nodes.Current.Value : null;
+            else if (r is bool) r = (bool)r ? "true" : "false";
+            return r == null ? null : TSqlValue.Convert(r is double ? TSqlValue.ToText(r) : r, TSqlType.Parse(S(a[2])), -1);
         }
     }
 }

@@ -25,6 +25,9 @@ namespace COSystemLib
         // APPLY (SELECT name = expr) tables of the queries being translated: alias → column → SQL.
         readonly List<Dictionary<string, List<KeyValuePair<string, string>>>> applies = new List<Dictionary<string, List<KeyValuePair<string, string>>>>();
 
+        // "T.c" of each @x.nodes('path') T(c) in the text: its rows hold one element each.
+        readonly HashSet<string> nodeColumns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
         public TSqlTranslator(TSqlFrame frame) { this.frame = frame; }
 
         static TSqlException Unsupported(TSqlFragment f)
@@ -149,6 +152,26 @@ namespace COSystemLib
             }
             var jp = t as JoinParenthesisTableReference;
             if (jp != null) return Table(jp.Join, sources);
+            var vm = t as VariableMethodCallTableReference;
+            if (vm != null)
+            {
+                // @x.nodes('path') T(c): the nodes are found here (System.Xml); each row's c is one node's XML.
+                var path = vm.Parameters.Count == 1 ? vm.Parameters[0] as StringLiteral : null;
+                if (!vm.MethodName.Value.Equals("nodes", StringComparison.OrdinalIgnoreCase) || path == null || vm.Alias == null || vm.Columns.Count != 1) throw Unsupported(t);
+                frame.CheckVariable(vm.Variable.Name);
+                object xml = frame.Resolve(vm.Variable.Name);
+                var rows = new List<string>();
+                if (!TSqlValue.IsNull(xml))
+                {
+                    var found = TSqlXml.Evaluate(TSqlValue.ToText(xml), path.Value, false) as System.Xml.XPath.XPathNodeIterator;
+                    if (found == null) throw new TSqlException("XQuery [nodes()]: The argument of nodes() must be a sequence of nodes.", 2374);
+                    while (found.MoveNext()) rows.Add(found.Current.OuterXml);
+                }
+                nodeColumns.Add(vm.Alias.Value + "." + vm.Columns[0].Value);
+                sources.Add(new Source { Alias = vm.Alias.Value });
+                return "(WITH [__d](" + Q(vm.Columns[0].Value) + ") AS (" + (rows.Count == 0 ? "SELECT NULL WHERE 0" : "VALUES " + string.Join(", ", rows.Select(x => "(" + Lit(x) + ")")))
+                    + ") SELECT * FROM [__d]) AS " + Q(vm.Alias.Value);
+            }
             throw Unsupported(t);
         }
 
@@ -424,6 +447,7 @@ namespace COSystemLib
             var conv = e as ConvertCall;
             if (conv != null) return TypeText(conv.DataType);
             var f = e as FunctionCall;
+            if (f != null && f.CallTarget != null && f.Parameters.Count == 2 && f.Parameters[1] is StringLiteral) return ((StringLiteral)f.Parameters[1]).Value;
             if (f != null)
                 switch (f.FunctionName.Value.ToLowerInvariant())
                 {
@@ -575,11 +599,25 @@ namespace COSystemLib
             string all = null;
             if (!(name == "datediff" || name == "dateadd" || name == "datepart" || name == "datename" || name == "object_id")) all = string.Join(", ", args.Select(Scalar));
 
+            // xml.value('path', 'type') of an xml variable or expression, or of T.c of @x.nodes(...) T(c)
             var target = f.CallTarget as ExpressionCallTarget;
-            if (target != null)
+            var columnTarget = name == "value" ? f.CallTarget as MultiPartIdentifierCallTarget : null;
+            if (target != null || columnTarget != null)
             {
-                if (name == "value") return "tsql_xmltext(" + Scalar(target.Expression) + ")";
-                throw Unsupported(f);
+                var path = args.Count == 2 ? args[0] as StringLiteral : null;
+                var type = args.Count == 2 ? args[1] as StringLiteral : null;
+                if (name != "value" || path == null || type == null) throw Unsupported(f);
+                TSqlXml.CheckSingleton(path.Value);
+                bool node = false;
+                string xml;
+                if (target != null) xml = Scalar(target.Expression);
+                else
+                {
+                    var ids = columnTarget.MultiPartIdentifier.Identifiers;
+                    node = ids.Count >= 2 && nodeColumns.Contains(ids[ids.Count - 2].Value + "." + ids[ids.Count - 1].Value);
+                    xml = Column(new ColumnReferenceExpression { MultiPartIdentifier = columnTarget.MultiPartIdentifier });
+                }
+                return "tsql_xvalue(" + xml + ", " + Lit(path.Value) + ", " + Lit(type.Value) + ", " + (node ? 1 : 0) + ")";
             }
             if (f.CallTarget != null && !(f.CallTarget is MultiPartIdentifierCallTarget)) throw Unsupported(f);
 

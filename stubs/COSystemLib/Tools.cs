@@ -1,10 +1,10 @@
 // Stand-in for the maker's framework COSystemLib (namespace COSystemLib.Tools):
 // sends mail with System.Net.Mail as the program's settings say (MailServer, MailPort, MailFrom, MailPickupDirectory).
 using System;
-using System.Configuration;
 using System.IO;
 using System.Net.Mail;
 using System.Text;
+using System.Web;
 using COSystemLib.Base;
 
 namespace COSystemLib.Tools
@@ -16,22 +16,27 @@ namespace COSystemLib.Tools
             ReturnCode re = new ReturnCode();
             try
             {
-                var settings = ConfigurationManager.AppSettings;
-                using (var message = new MailMessage(settings["MailFrom"] ?? "noreply@localhost", to, subject, body))
-                using (var client = new SmtpClient())
+                // Mono's SmtpClient reads its config section, which fails while a page's HttpContext is set outside a web host.
+                HttpContext page = HttpContext.Current;
+                HttpContext.Current = null;
+                SmtpClient smtp;
+                try { smtp = new SmtpClient(); }
+                finally { HttpContext.Current = page; }
+                using (var message = new MailMessage(Settings.Get("MailFrom") ?? "noreply@localhost", to, subject, body))
+                using (var client = smtp)
                 {
                     message.IsBodyHtml = true;
                     message.BodyEncoding = Encoding.UTF8;
                     message.SubjectEncoding = Encoding.UTF8;
-                    if (!string.IsNullOrEmpty(settings["MailPickupDirectory"]))
+                    if (!string.IsNullOrEmpty(Settings.Get("MailPickupDirectory")))
                     {
                         client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
-                        client.PickupDirectoryLocation = Directory.CreateDirectory(settings["MailPickupDirectory"]).FullName;
+                        client.PickupDirectoryLocation = Directory.CreateDirectory(Settings.Get("MailPickupDirectory")).FullName;
                     }
                     else
                     {
-                        client.Host = settings["MailServer"] ?? "localhost";
-                        client.Port = PublicFuction.CNullToInt(settings["MailPort"]) > 0 ? PublicFuction.CNullToInt(settings["MailPort"]) : 25;
+                        client.Host = Settings.Get("MailServer") ?? "localhost";
+                        client.Port = PublicFuction.CNullToInt(Settings.Get("MailPort")) > 0 ? PublicFuction.CNullToInt(Settings.Get("MailPort")) : 25;
                     }
                     client.Send(message);
                 }

@@ -91,6 +91,8 @@ namespace RegisterManager.Activity
             parameter.addParameter("@ItemStr", SqlDbType.NVarChar, -1, ItemStr.ToString());
             DataTable dt = new DataTable();
             ReturnCode code = DataSource.RunProc("Register_ThemeActivitySave", parameter, dt);
+            if (dt.Rows.Count > 0)
+                id = PublicFuction.CNullToInt64(dt.Rows[0][0]);
 
             return code;
         }
