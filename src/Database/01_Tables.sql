@@ -407,7 +407,6 @@ GO
 CREATE TABLE [Register_CompanyMemberProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberId] bigint NULL,
-    [developId] bigint NULL,
     [ProjectName] nvarchar(200) NULL,
     [Province] nvarchar(50) NULL,
     [City] nvarchar(50) NULL,

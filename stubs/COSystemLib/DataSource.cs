@@ -4,7 +4,6 @@
 // (batches split by GO) run through Execute; procedures are kept in the table __Procedure.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using COSystemLib.Base;
