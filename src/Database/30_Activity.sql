@@ -97,7 +97,7 @@ GO
 -- and its items from @ItemStr: <root><item ID="" City="" AreaName="" Content="" ContentDate="" OtherUnit=""
 -- ItemType="" Contacter="" Telephone="" />...</root>. An item with an ID is changed, one without is new
 -- (left out when it is blank), and the activity's items missing from the list are dropped.
--- The attributes are read with CHARINDEX/SUBSTRING. Result table: the activity's ID.
+-- Result table: the activity's ID.
 CREATE PROCEDURE Register_ThemeActivitySave
     @ID bigint,
     @CompanyName nvarchar(50),
@@ -114,42 +114,17 @@ AS
 BEGIN
     DECLARE @items TABLE (ID bigint, City nvarchar(50), AreaName nvarchar(100), Content nvarchar(1000),
         ContentDate nvarchar(50), OtherUnit nvarchar(200), ItemType nvarchar(20), Contacter nvarchar(50), Telephone nvarchar(50))
-    DECLARE @rest nvarchar(max), @item nvarchar(max), @s int, @e int, @p int
-    DECLARE @ItemID nvarchar(20), @City nvarchar(50), @AreaName nvarchar(100), @Content nvarchar(1000), @ContentDate nvarchar(50),
-        @OtherUnit nvarchar(200), @ItemType nvarchar(20), @Contacter nvarchar(50), @Telephone nvarchar(50)
-    DECLARE @ResourceActivityID bigint
+    DECLARE @ResourceActivityID bigint, @x xml
 
-    SET @rest = ISNULL(@ItemStr, '')
-    SET @s = CHARINDEX('<item', @rest)
-    WHILE @s > 0
-    BEGIN
-        SET @e = CHARINDEX('/>', @rest, @s)
-        SET @item = SUBSTRING(@rest, @s, @e - @s)
-        SET @rest = SUBSTRING(@rest, @e + 2, LEN(@rest))
-        SET @p = CHARINDEX(' ID="', @item) + 5
-        SET @ItemID = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        SET @p = CHARINDEX(' City="', @item) + 7
-        SET @City = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        SET @p = CHARINDEX(' AreaName="', @item) + 11
-        SET @AreaName = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        SET @p = CHARINDEX(' Content="', @item) + 10
-        SET @Content = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        SET @p = CHARINDEX(' ContentDate="', @item) + 14
-        SET @ContentDate = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        SET @p = CHARINDEX(' OtherUnit="', @item) + 12
-        SET @OtherUnit = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        SET @p = CHARINDEX(' ItemType="', @item) + 11
-        SET @ItemType = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        SET @p = CHARINDEX(' Contacter="', @item) + 12
-        SET @Contacter = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        SET @p = CHARINDEX(' Telephone="', @item) + 12
-        SET @Telephone = SUBSTRING(@item, @p, CHARINDEX('"', @item, @p) - @p)
-        IF @ItemID <> '' OR @City + @AreaName + @Content + @ContentDate + @OtherUnit + @ItemType + @Contacter + @Telephone <> ''
-            INSERT INTO @items (ID, City, AreaName, Content, ContentDate, OtherUnit, ItemType, Contacter, Telephone)
-            VALUES (CASE WHEN @ItemID = '' THEN 0 ELSE CONVERT(bigint, @ItemID) END, @City, @AreaName, @Content,
-                @ContentDate, @OtherUnit, @ItemType, @Contacter, @Telephone)
-        SET @s = CHARINDEX('<item', @rest)
-    END
+    SET @x = @ItemStr
+    INSERT INTO @items (ID, City, AreaName, Content, ContentDate, OtherUnit, ItemType, Contacter, Telephone)
+    SELECT ISNULL(CONVERT(bigint, NULLIF(T.c.value('@ID', 'nvarchar(20)'), '')), 0),
+        T.c.value('@City', 'nvarchar(50)'), T.c.value('@AreaName', 'nvarchar(100)'), T.c.value('@Content', 'nvarchar(1000)'),
+        T.c.value('@ContentDate', 'nvarchar(50)'), T.c.value('@OtherUnit', 'nvarchar(200)'), T.c.value('@ItemType', 'nvarchar(20)'),
+        T.c.value('@Contacter', 'nvarchar(50)'), T.c.value('@Telephone', 'nvarchar(50)')
+    FROM @x.nodes('/root/item') T(c)
+    DELETE @items
+    WHERE ID = 0 AND City + AreaName + Content + ContentDate + OtherUnit + ItemType + Contacter + Telephone = ''
 
     BEGIN TRY
         BEGIN TRAN
