@@ -4,15 +4,14 @@
 -- @MemberIDs: comma list of member ids; the log takes the member's latest status row
 --   (Register_CompanyMemberRecommen when @StatusType is 2 or 3, else Register_CompanyMember_Status).
 -- @StatusIDs: comma list of status row ids of that same table; the log takes the row's member.
--- @StatusName: the label to store; when NULL or empty it is worked out from @StatusType and @Status.
+-- The label stored is worked out from @StatusType and @Status.
 CREATE PROCEDURE [Register_CompanyMember_StatusLog_Save]
     @MemberIDs nvarchar(4000) = NULL,
     @StatusIDs nvarchar(4000) = NULL,
     @StatusType int = 1,
     @Status int = 0,
     @CheckUserID bigint = 0,
-    @CheckRemark nvarchar(500) = NULL,
-    @StatusName nvarchar(50) = NULL
+    @CheckRemark nvarchar(500) = NULL
 AS
 BEGIN
     DECLARE @rest nvarchar(4000)
@@ -29,35 +28,31 @@ BEGIN
     SET @CheckUserID = ISNULL(@CheckUserID, 0)
     SET @CheckRemark = ISNULL(@CheckRemark, '')
 
-    SET @Name = ISNULL(@StatusName, '')
-    IF (@Name = '')
+    IF (@StatusType = 2 OR @StatusType = 3)
     BEGIN
-        IF (@StatusType = 2 OR @StatusType = 3)
-        BEGIN
-            SET @Name = CASE @Status
-                WHEN 0 THEN N'未提交'
-                WHEN 1 THEN N'已提交待初审'
-                WHEN 2 THEN N'初审未通过'
-                WHEN 3 THEN N'待上传自荐表'
-                WHEN 4 THEN N'待理事会讨论'
-                WHEN 5 THEN N'理事会未通过'
-                WHEN 6 THEN N'待缴会费'
-                WHEN 7 THEN N'已收会费'
-                ELSE N'未提交' END
-        END
-        ELSE
-        BEGIN
-            SET @Name = CASE @Status
-                WHEN 0 THEN N'未提交'
-                WHEN 1 THEN N'已提交待初审'
-                WHEN 2 THEN N'初审通过'
-                WHEN 3 THEN N'初审不通过'
-                WHEN 4 THEN N'已付款'
-                WHEN 5 THEN N'总会已收款'
-                WHEN 6 THEN N'已入会'
-                WHEN 7 THEN N'已入会'
-                ELSE N'' END
-        END
+        SET @Name = CASE @Status
+            WHEN 0 THEN N'未提交'
+            WHEN 1 THEN N'已提交待初审'
+            WHEN 2 THEN N'初审未通过'
+            WHEN 3 THEN N'待上传自荐表'
+            WHEN 4 THEN N'待理事会讨论'
+            WHEN 5 THEN N'理事会未通过'
+            WHEN 6 THEN N'待缴会费'
+            WHEN 7 THEN N'已收会费'
+            ELSE N'未提交' END
+    END
+    ELSE
+    BEGIN
+        SET @Name = CASE @Status
+            WHEN 0 THEN N'未提交'
+            WHEN 1 THEN N'已提交待初审'
+            WHEN 2 THEN N'初审通过'
+            WHEN 3 THEN N'初审不通过'
+            WHEN 4 THEN N'已付款'
+            WHEN 5 THEN N'总会已收款'
+            WHEN 6 THEN N'已入会'
+            WHEN 7 THEN N'已入会'
+            ELSE N'' END
     END
 
     IF (ISNULL(@MemberIDs, '') <> '')
