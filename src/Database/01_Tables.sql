@@ -157,9 +157,7 @@ CREATE TABLE [Register_CompanyDeveloperInfo] (
     [SecurityArea] decimal(18,2) NULL,
     [DonationCapital] decimal(18,2) NULL,
     [CreateUserID] bigint NULL,
-    [CreateDate] datetime DEFAULT getdate(),
-    [UpdateUserID] bigint NULL,
-    [UpdateDate] datetime NULL
+    [CreateDate] datetime DEFAULT getdate()
 );
 GO
 
@@ -170,9 +168,7 @@ CREATE TABLE [Register_CompanyHonorRalvario] (
     [RespectName] nvarchar(200) NULL,
     [Degree] nvarchar(100) NULL,
     [DepartName] nvarchar(200) NULL,
-    [OnTime] datetime NULL,
-    [Remark] nvarchar(500) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [OnTime] datetime NULL
 );
 GO
 
@@ -327,12 +323,8 @@ CREATE TABLE [Register_CompanyMember_Message] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [Title] nvarchar(200) NULL,
     [PowerType] int NULL,
-    [Content] nvarchar(max) NULL,
     [PublishDate] datetime NULL,
-    [StartDate] datetime NULL,
-    [EndDate] datetime NULL,
-    [CreateUserID] bigint NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [StartDate] datetime NULL
 );
 GO
 
@@ -398,8 +390,7 @@ CREATE TABLE [Register_CompanyMemberNewProject] (
     [CostStandard] decimal(18,2) NULL,
     [CostPercent] decimal(18,2) NULL,
     [CostType] int NULL,
-    [QwnersCommittee] int NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [QwnersCommittee] int NULL
 );
 GO
 
@@ -408,16 +399,8 @@ CREATE TABLE [Register_CompanyMemberProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberId] bigint NULL,
     [ProjectName] nvarchar(200) NULL,
-    [Province] nvarchar(50) NULL,
-    [City] nvarchar(50) NULL,
-    [Address] nvarchar(200) NULL,
     [SonProperty] nvarchar(max) NULL,
-    [RewardInfo] nvarchar(50) NULL,
-    [QwnersCommittee] int NULL,
-    [CostType] int NULL,
-    [CostPercent] decimal(18,2) NULL,
-    [Remark] nvarchar(500) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [RewardInfo] nvarchar(50) NULL
 );
 GO
 
@@ -449,7 +432,6 @@ CREATE TABLE [Register_CompanyMemberRecommen] (
     [ExpressRemark] nvarchar(500) NULL,
     [QuitMemberReason] nvarchar(500) NULL,
     [QuitDate] datetime NULL,
-    [Remark] nvarchar(500) NULL,
     [CreateDate] datetime DEFAULT getdate()
 );
 GO
@@ -588,15 +570,7 @@ GO
 CREATE TABLE [Register_CompanyMemberWuhProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberId] bigint NULL,
-    [ProjectName] nvarchar(200) NULL,
-    [Province] nvarchar(50) NULL,
-    [City] nvarchar(50) NULL,
-    [Address] nvarchar(200) NULL,
-    [PropertyType] int NULL,
-    [buildArea] decimal(18,2) NULL,
-    [CostStandard] decimal(18,2) NULL,
-    [Remark] nvarchar(500) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [ProjectName] nvarchar(200) NULL
 );
 GO
 
@@ -631,9 +605,7 @@ CREATE TABLE [Register_CompanyProjectRalvario] (
     [Telphone] nvarchar(50) NULL,
     [Manager] nvarchar(50) NULL,
     [Respect] nvarchar(200) NULL,
-    [Degree] nvarchar(100) NULL,
-    [Remark] nvarchar(500) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [Degree] nvarchar(100) NULL
 );
 GO
 
@@ -652,8 +624,7 @@ CREATE TABLE [Register_Credit_BasicInfo] (
     [BusinessLicense] nvarchar(100) NULL,
     [CreditType] int NULL,
     [OldCreditType] int NULL,
-    [RecommenFile] nvarchar(500) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [RecommenFile] nvarchar(500) NULL
 );
 GO
 
@@ -662,10 +633,7 @@ CREATE TABLE [Register_Credit_CheckList] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
     [IsBulletin] int NULL,
-    [CheckDateTime] nvarchar(100) NULL,
-    [CheckUserID] bigint NULL,
-    [CheckRemark] nvarchar(500) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [CheckDateTime] nvarchar(100) NULL
 );
 GO
 
@@ -674,10 +642,7 @@ CREATE TABLE [Register_Credit_EmployeeInfo] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
     [EmployeeType] int NULL,
-    [EmployeeName] nvarchar(50) NULL,
-    [CardID] nvarchar(50) NULL,
-    [JobTitle] nvarchar(100) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [EmployeeName] nvarchar(50) NULL
 );
 GO
 
@@ -685,19 +650,14 @@ GO
 CREATE TABLE [Register_Credit_ServiceProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
-    [ProjectName] nvarchar(200) NULL,
-    [Address] nvarchar(200) NULL,
-    [Area] decimal(18,2) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [ProjectName] nvarchar(200) NULL
 );
 GO
 
 -- Register_Feedback: Member.Del
 CREATE TABLE [Register_Feedback] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
-    [MemberID] bigint NULL,
-    [Content] nvarchar(max) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [MemberID] bigint NULL
 );
 GO
 
@@ -705,10 +665,7 @@ GO
 CREATE TABLE [Register_IntegrityActivity] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
-    [CompanyName] nvarchar(200) NULL,
-    [Remark] nvarchar(500) NULL,
-    [CreateUserID] bigint NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [CompanyName] nvarchar(200) NULL
 );
 GO
 
@@ -719,8 +676,7 @@ CREATE TABLE [Register_IntegrityHonor] (
     [respectname] nvarchar(200) NULL,
     [degree] nvarchar(100) NULL,
     [department] nvarchar(200) NULL,
-    [ontime] datetime NULL,
-    [Remark] nvarchar(500) NULL
+    [ontime] datetime NULL
 );
 GO
 
@@ -736,8 +692,7 @@ CREATE TABLE [Register_IntegrityProject] (
     [Telphone] nvarchar(50) NULL,
     [Manager] nvarchar(50) NULL,
     [Respect] nvarchar(200) NULL,
-    [Degree] nvarchar(100) NULL,
-    [Remark] nvarchar(500) NULL
+    [Degree] nvarchar(100) NULL
 );
 GO
 
@@ -798,10 +753,7 @@ CREATE TABLE [Register_MemberRegister] (
     [RegisterDate] datetime DEFAULT getdate(),
     [Status] int NULL,
     [BillType] int NULL,
-    [BillTitle] nvarchar(200) NULL,
-    [BookBalance] decimal(18,2) NULL,
-    [PaidBalance] decimal(18,2) NULL,
-    [Remark] nvarchar(500) NULL
+    [PaidBalance] decimal(18,2) NULL
 );
 GO
 
@@ -821,8 +773,7 @@ CREATE TABLE [Register_MemberRegisterPayment] (
     [Remark] nvarchar(500) NULL,
     [Status] int NULL,
     [OriginalID] bigint NULL,
-    [UserID] bigint NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [UserID] bigint NULL
 );
 GO
 
@@ -830,9 +781,7 @@ GO
 CREATE TABLE [Register_MemberRegisterTrainingClass] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberRegisterID] bigint NULL,
-    [TrainingClassID] bigint NULL,
-    [BookBalance] decimal(18,2) NULL,
-    [PaidBalance] decimal(18,2) NULL
+    [TrainingClassID] bigint NULL
 );
 GO
 
@@ -845,8 +794,7 @@ CREATE TABLE [Register_MemberStudyEvaluation] (
     [StudyTimes] decimal(18,2) NULL,
     [IsExam] int NULL,
     [UserID] bigint NULL,
-    [Remark] nvarchar(500) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [Remark] nvarchar(500) NULL
 );
 GO
 
@@ -854,8 +802,7 @@ GO
 CREATE TABLE [Register_ReportPrintMap] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [resourceId] bigint NULL,
-    [ViewDept] bigint NULL,
-    [ReportID] bigint NULL
+    [ViewDept] bigint NULL
 );
 GO
 
@@ -878,7 +825,6 @@ CREATE TABLE [Register_ReviewRank] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ReviewID] bigint NULL,
     [CompanyMemberID] bigint NULL,
-    [Sorce] decimal(18,2) NULL,
     [AddSorce] decimal(18,2) NULL,
     [FinalSorce] decimal(18,2) NULL
 );
@@ -991,8 +937,7 @@ CREATE TABLE [Register_TrainingClassStudent] (
     [TrainingAddress] nvarchar(200) NULL,
     [MealsStr] nvarchar(10) NULL,
     [IsHotel] int NULL,
-    [IsTaxRegist] int NULL,
-    [Remark] nvarchar(500) NULL
+    [IsTaxRegist] int NULL
 );
 GO
 
@@ -1027,8 +972,7 @@ GO
 -- Register_TrainingTerm: MemberRegisterPayment.Query, QueryForshenzhen
 CREATE TABLE [Register_TrainingTerm] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
-    [TrainingClassID] bigint NULL,
-    [TermName] nvarchar(100) NULL
+    [TrainingClassID] bigint NULL
 );
 GO
 
@@ -1063,8 +1007,7 @@ GO
 -- system_company: CompanyDeveloperInfo.UpdateNumArea (site's company id)
 CREATE TABLE [system_company] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
-    [companyid] bigint NULL,
-    [CompanyName] nvarchar(200) NULL
+    [companyid] bigint NULL
 );
 GO
 
@@ -1117,8 +1060,7 @@ CREATE TABLE [WEB_Resource] (
     [resourceId] bigint NULL,
     [Title] nvarchar(200) NULL,
     [TypeId] int NULL,
-    [MemberType] int NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [MemberType] int NULL
 );
 GO
 
@@ -1127,8 +1069,7 @@ CREATE TABLE [Wygl_Charge_CalcError] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ChargeItemTypeID] varchar(50) NULL,
     [UserID] bigint NULL,
-    [ErrorInfo] nvarchar(1000) NULL,
-    [CreateDate] datetime DEFAULT getdate()
+    [ErrorInfo] nvarchar(1000) NULL
 );
 GO
 
