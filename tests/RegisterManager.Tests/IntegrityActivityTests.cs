@@ -11,7 +11,6 @@ namespace RegisterManager.Tests
         {
             TestDb.Build("IntegrityActivity");
             TestDb.Exec(@"insert into WEB_Resource(Title) values('Old'),('Integrity 2020');
-                insert into Register_WebResourceActivity(ResourceID,MemberID,[status]) values(2,5,1);
                 insert into Register_CompanyMember(MemberID,CompanyName) values(5,'Acme');
                 insert into Register_CompanyHonorRalvario(CompanyMemberID,RespectName,Degree,DepartName) values(5,'Star','A','Bureau'),(6,'Other','B','X');
                 insert into Register_CompanyProjectRalvario(CompanyMemberID,IntegrityID,ProjectName,Area) values(5,1,'Garden',1200.5)");
@@ -22,9 +21,10 @@ namespace RegisterManager.Tests
         {
             var ia = new IntegrityActivity("Register_IntegrityActivity");
             long id = 0;
-            Assert.True(ia.Save(new Hashtable { { "WebResourceActivityID", "1" }, { "CompanyName", "Acme" } }, ref id, 9).Code > 0);
+            // a new report makes its declaration row, by the member who saves it
+            Assert.True(ia.Save(new Hashtable { { "ResourceID", "2" }, { "CompanyName", "Acme" } }, ref id, 5).Code > 0);
             Assert.True(id > 0);
-            ia.Save(new Hashtable { { "CompanyName", "Acme Ltd" } }, ref id, 9);
+            ia.Save(new Hashtable { { "CompanyName", "Acme Ltd" } }, ref id, 5);
             Assert.Equal("Acme Ltd", ia.GetIntegrityActivityById(id.ToString()).Rows[0]["CompanyName"]);
             Assert.Equal("Acme", ia.GetMemberHistory(5).Rows[0]["CompanyName"]);
 
@@ -46,7 +46,8 @@ namespace RegisterManager.Tests
             Assert.Equal("Tower B", projects.Rows[0]["ProjectName"]);
             Assert.Equal(2, ia.GetHonorByIntegrityID(" and c.ResourceID=2").Rows.Count);
             Assert.Equal("Garden", ia.GetProjectByIntegrityID(" and c.ResourceID=2").Rows[0]["ProjectName"]);
-            Assert.Equal("Integrity 2020", ia.GetIntegrityList(" and b.MemberID=5").Rows[0]["Title"]);
+            DataRow report = ia.GetIntegrityList(" and b.MemberID=5").Rows[0];
+            Assert.Equal("Integrity 2020 " + id, report["Title"] + " " + report["ID"]);
             Assert.Equal("Integrity 2020", ia.GetIntegrityNewList(" and b.MemberID=5").Rows[0]["Title"]);
 
             Assert.Equal(100, ia.DelProject(pid.ToString()).Code);
@@ -55,7 +56,7 @@ namespace RegisterManager.Tests
             Assert.Equal("Prize", ds.Tables[0].Rows[0]["respectname"]);
             Assert.Single(ds.Tables[1].Rows);
 
-            Assert.Equal(100, ia.Delete("1").Code);
+            Assert.Equal(100, ia.Delete(report["WebResourceActivityID"].ToString()).Code);
             Assert.Empty(ia.GetIntegrityActivityById(id.ToString()).Rows);
             Assert.Empty(ia.GetIntegrityHonor("").Rows);
             Assert.Empty(ia.GetIntegrityList("").Rows);

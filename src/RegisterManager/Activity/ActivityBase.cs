@@ -22,7 +22,7 @@ namespace RegisterManager.Activity
         public abstract ReturnCode Delete(string ids);
 
         /// <summary>
-        /// 保存：id 为 0 时新增（id 返回新ID），否则按 ID 更新
+        /// 保存：id 为 0 时新增申报记录及明细（id 返回新明细ID），否则按 ID 更新明细
         /// </summary>
         public virtual ReturnCode Save(Hashtable ht, ref long id, long updateUserId)
         {
@@ -31,16 +31,30 @@ namespace RegisterManager.Activity
             StringBuilder parms = new StringBuilder();
             if (id == 0)
             {
-                updateSql.Append("insert into " + TableName + "(");
+                //新增时先建申报记录，再建明细
+                updateSql.Append(@"begin try
+                                       begin tran
+                                           insert into Register_WebResourceActivity(ResourceID,MemberID,[status]) values(@ResourceID,@MemberID,1);
+                                           declare @ResourceActivityID bigint;
+                                           set @ResourceActivityID = SCOPE_IDENTITY();
+                                           insert into " + TableName + "(");
+                parameter.addParameter("@ResourceID", PublicFuction.CNullToStr(ht["ResourceID"]));
+                parameter.addParameter("@MemberID", updateUserId.ToString());
                 foreach (object key in ht.Keys)
                 {
-                    if (key.ToString().ToLower() == "id") continue;
+                    string column = key.ToString().ToLower();
+                    if (column == "id" || column == "resourceid") continue;
                     updateSql.Append(key + ",");
                     parms.Append("@" + key + ",");
                     parameter.addParameter("@" + key, PublicFuction.CNullToStr(ht[key]).Trim());
                 }
-                updateSql.Remove(updateSql.Length - 1, 1).Append(") values(").Append(parms.Remove(parms.Length - 1, 1)).Append(")");
-                updateSql.Append(";select SCOPE_IDENTITY();");
+                updateSql.Append("WebResourceActivityID) values(").Append(parms).Append("@ResourceActivityID)");
+                updateSql.Append(@";select SCOPE_IDENTITY();commit tran ;end try begin catch
+                   rollback tran
+                    declare @mess nvarchar(200)
+                   set @mess = error_message();
+                   RAISERROR (@mess, 16, 1);
+                     end catch");
             }
             else
             {
