@@ -601,14 +601,26 @@ namespace COSystemLib
             if (e != null) { TSqlValue.PendingError = null; throw new TSqlException(e); }
         }
 
+        /// <summary>Runs one statement under a savepoint: a statement that fails, whichever way, changes nothing (as in SQL Server).</summary>
         static int Execute(string sql, TSqlTranslator t, TSqlFrame f)
         {
+            f.Session.NonQuery("SAVEPOINT __statement");
             using (var cmd = Command(sql, t, f))
             {
                 int n;
-                try { n = cmd.ExecuteNonQuery(); }
-                catch (SqliteException e) { CheckPending(); throw Wrap(e); }
-                CheckPending();
+                try
+                {
+                    try { n = cmd.ExecuteNonQuery(); }
+                    catch (SqliteException e) { CheckPending(); throw Wrap(e); }
+                    CheckPending();
+                }
+                catch (Exception)
+                {
+                    f.Session.NonQuery("ROLLBACK TO __statement");
+                    f.Session.NonQuery("RELEASE __statement");
+                    throw;
+                }
+                f.Session.NonQuery("RELEASE __statement");
                 return n;
             }
         }

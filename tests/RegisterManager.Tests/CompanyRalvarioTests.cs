@@ -20,12 +20,14 @@ namespace RegisterManager.Tests
             Assert.True(project.SaveProject(new Hashtable { { "CompanyMemberID", "5" }, { "ProjectName", "花园小区" }, { "Area", "1200.5" } }, ref p1).Code > 0);
             Assert.True(project.SaveProject(new Hashtable { { "CompanyMemberID", "6" }, { "ProjectName", "别家项目" } }, ref other).Code > 0);
             Assert.True(project.SaveProject(new Hashtable { { "ID", p1.ToString() }, { "ProjectName", "花园小区一期" } }, ref p1).Code > 0);
+            // a refused update changes nothing
+            Assert.Equal(-1, project.SaveProject(new Hashtable { { "ID", p1.ToString() }, { "Manager", "错改" }, { "Area", "一万" } }, ref p1).Code);
 
             DataTable honors = honor.GetHonor(5);
             Assert.Equal(2, honors.Rows.Count);
             Assert.Equal("优秀物业 省级", honors.Rows[0]["RespectName"] + " " + honors.Rows[0]["Degree"]);
             DataRow row = Assert.Single(project.GetProject(5).Select());
-            Assert.Equal("花园小区一期 1200.50", row["ProjectName"] + " " + row["Area"]);
+            Assert.Equal("花园小区一期 1200.50 ", row["ProjectName"] + " " + row["Area"] + " " + row["Manager"]);
 
             Assert.True(honor.DelHonor(h1).Code > 0);
             Assert.True(project.DelProject(p1).Code > 0);
