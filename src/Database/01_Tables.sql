@@ -398,6 +398,7 @@ GO
 CREATE TABLE [Register_CompanyMemberProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberId] bigint NULL,
+    [developId] bigint NULL,
     [ProjectName] nvarchar(200) NULL,
     [SonProperty] nvarchar(max) NULL,
     [RewardInfo] nvarchar(50) NULL

@@ -128,7 +128,7 @@ namespace RegisterManager.Tests
 
         private static Dictionary<string, string> Project(string id, string name, string sonProperty, string reward)
         {
-            return new Dictionary<string, string> { { "id", id }, { "companyMemberId", "1" }, { "ProjectName", name },
+            return new Dictionary<string, string> { { "id", id }, { "companyMemberId", "1" }, { "developId", "1" }, { "ProjectName", name },
                 { "SonProperty", sonProperty }, { "RewardInfo", reward }, { "bad key", "x" } };
         }
 

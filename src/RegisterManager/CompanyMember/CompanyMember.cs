@@ -1014,7 +1014,7 @@ namespace RegisterManager.CompanyMember
 
         public ReturnCode DelProject(string id)
         {
-            string sql = "select CompanyMemberId developId from Register_CompanyMemberProject where id = @ID";
+            string sql = "select developId from Register_CompanyMemberProject where id = @ID";
             ParameterList parameter = new ParameterList();
             parameter.addParameter("@ID", id);
             DataSet ds = new DataSet();
