@@ -1,4 +1,3 @@
--- CRM_MessageSend: Member.SendPassMobile (SMS queue)
 CREATE TABLE [CRM_MessageSend] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MessageID] bigint NULL,
@@ -8,7 +7,6 @@ CREATE TABLE [CRM_MessageSend] (
 );
 GO
 
--- Public_Info: CompanyMember/CompanyDeveloperInfo.GetProvinces, GetCitys
 CREATE TABLE [Public_Info] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [Province] nvarchar(50) NULL,
@@ -16,7 +14,6 @@ CREATE TABLE [Public_Info] (
 );
 GO
 
--- Register_ClassSystemUser: MemberStudyEvaluation.Query (class managers)
 CREATE TABLE [Register_ClassSystemUser] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ClassID] bigint NULL,
@@ -24,7 +21,6 @@ CREATE TABLE [Register_ClassSystemUser] (
 );
 GO
 
--- Register_CompanyDeveloperInfo: CompanyDeveloperInfo (developer company report), CompanyMember.GetCompanyDeveloperInfo
 CREATE TABLE [Register_CompanyDeveloperInfo] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
@@ -161,7 +157,6 @@ CREATE TABLE [Register_CompanyDeveloperInfo] (
 );
 GO
 
--- Register_CompanyHonorRalvario: CompanyHonorRalvario, IntegrityActivity.SetMemberHistory
 CREATE TABLE [Register_CompanyHonorRalvario] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberID] bigint NULL,
@@ -172,7 +167,6 @@ CREATE TABLE [Register_CompanyHonorRalvario] (
 );
 GO
 
--- Register_CompanyMember: CompanyMember (member forms, entity, counts), Member, IntegrityActivity, CompanyMemberRecommen, CompanyDeveloperInfo
 CREATE TABLE [Register_CompanyMember] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberID] bigint NULL,
@@ -306,7 +300,6 @@ CREATE TABLE [Register_CompanyMember] (
 );
 GO
 
--- Register_CompanyMember_Logs: CompanyMember.CompanyLogsSave, GridLogs, SaveLogs
 CREATE TABLE [Register_CompanyMember_Logs] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberID] bigint NULL,
@@ -318,7 +311,6 @@ CREATE TABLE [Register_CompanyMember_Logs] (
 );
 GO
 
--- Register_CompanyMember_Message: CompanyMember_Message (membership notices)
 CREATE TABLE [Register_CompanyMember_Message] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [Title] nvarchar(200) NULL,
@@ -328,7 +320,6 @@ CREATE TABLE [Register_CompanyMember_Message] (
 );
 GO
 
--- Register_CompanyMember_Status: CompanyMember, CompanyMemberRecommen, Member.GetMemberType/Del (membership status)
 CREATE TABLE [Register_CompanyMember_Status] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberID] bigint NULL,
@@ -364,7 +355,6 @@ CREATE TABLE [Register_CompanyMember_Status] (
 );
 GO
 
--- Register_CompanyMember_StatusLog: Register_CompanyMember_StatusLog_Save, CompanyMember.Update (status history)
 CREATE TABLE [Register_CompanyMember_StatusLog] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberID] bigint NULL,
@@ -378,7 +368,6 @@ CREATE TABLE [Register_CompanyMember_StatusLog] (
 );
 GO
 
--- Register_CompanyMemberNewProject: CompanyMember.SaveNewProjectItems, DelNewProject, GetNewProjectsByCompanyMemberId
 CREATE TABLE [Register_CompanyMemberNewProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberId] bigint NULL,
@@ -394,7 +383,6 @@ CREATE TABLE [Register_CompanyMemberNewProject] (
 );
 GO
 
--- Register_CompanyMemberProject: CompanyMember.SaveProjectItems, DelProject, UpdateNumArea, Delete
 CREATE TABLE [Register_CompanyMemberProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberId] bigint NULL,
@@ -405,7 +393,6 @@ CREATE TABLE [Register_CompanyMemberProject] (
 );
 GO
 
--- Register_CompanyMemberRecommen: CompanyMemberRecommen (council member applications)
 CREATE TABLE [Register_CompanyMemberRecommen] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberID] bigint NULL,
@@ -437,7 +424,6 @@ CREATE TABLE [Register_CompanyMemberRecommen] (
 );
 GO
 
--- Register_CompanyMemberRecord: CompanyMember.MemberSaveSecond, GetCompanyMemberSecond, GetSumMemberSecond, UpFillType1/2
 CREATE TABLE [Register_CompanyMemberRecord] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [StatusID] bigint NULL,
@@ -567,7 +553,6 @@ CREATE TABLE [Register_CompanyMemberRecord] (
 );
 GO
 
--- Register_CompanyMemberWuhProject: CompanyMember.DelWuhProject, GetWuhProjectsByCompanyMemberId, UpFillType1/2
 CREATE TABLE [Register_CompanyMemberWuhProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberId] bigint NULL,
@@ -575,7 +560,6 @@ CREATE TABLE [Register_CompanyMemberWuhProject] (
 );
 GO
 
--- Register_CompanyProject: CompanyDeveloperInfo.SaveProjectItems, DelProject, UpdateNumArea, GetSumProject
 CREATE TABLE [Register_CompanyProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [developId] bigint NULL,
@@ -593,7 +577,6 @@ CREATE TABLE [Register_CompanyProject] (
 );
 GO
 
--- Register_CompanyProjectRalvario: CompanyProjectRalvario, IntegrityActivity.GetProjectByIntegrityID/SetMemberHistory
 CREATE TABLE [Register_CompanyProjectRalvario] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberID] bigint NULL,
@@ -610,14 +593,12 @@ CREATE TABLE [Register_CompanyProjectRalvario] (
 );
 GO
 
--- Register_Course: TrainingTeacher.GetCourse
 CREATE TABLE [Register_Course] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CourseName] nvarchar(200) NULL
 );
 GO
 
--- Register_Credit_BasicInfo: RegisterCreditInfo (credit declaration: company basics)
 CREATE TABLE [Register_Credit_BasicInfo] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
@@ -629,7 +610,6 @@ CREATE TABLE [Register_Credit_BasicInfo] (
 );
 GO
 
--- Register_Credit_CheckList: RegisterCreditInfo.GetTopCheckList, GetCheckList, GetBulletinDate, DelActivityInfo
 CREATE TABLE [Register_Credit_CheckList] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
@@ -638,7 +618,6 @@ CREATE TABLE [Register_Credit_CheckList] (
 );
 GO
 
--- Register_Credit_EmployeeInfo: RegisterCreditInfo.SaveEmployee, SaveRecommenFile, getEmployeeList
 CREATE TABLE [Register_Credit_EmployeeInfo] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
@@ -647,7 +626,6 @@ CREATE TABLE [Register_Credit_EmployeeInfo] (
 );
 GO
 
--- Register_Credit_ServiceProject: RegisterCreditInfo.SaveProject, getProjectList
 CREATE TABLE [Register_Credit_ServiceProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
@@ -655,14 +633,12 @@ CREATE TABLE [Register_Credit_ServiceProject] (
 );
 GO
 
--- Register_Feedback: Member.Del
 CREATE TABLE [Register_Feedback] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberID] bigint NULL
 );
 GO
 
--- Register_IntegrityActivity: IntegrityActivity (integrity reports, saved through ActivityBase)
 CREATE TABLE [Register_IntegrityActivity] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
@@ -670,7 +646,6 @@ CREATE TABLE [Register_IntegrityActivity] (
 );
 GO
 
--- Register_IntegrityHonor: IntegrityActivity (honours of a report)
 CREATE TABLE [Register_IntegrityHonor] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [IntegrityID] bigint NULL,
@@ -681,7 +656,6 @@ CREATE TABLE [Register_IntegrityHonor] (
 );
 GO
 
--- Register_IntegrityProject: IntegrityActivity (projects of a report)
 CREATE TABLE [Register_IntegrityProject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [IntegrityID] bigint NULL,
@@ -697,7 +671,6 @@ CREATE TABLE [Register_IntegrityProject] (
 );
 GO
 
--- Register_Member: Member, CompanyMember, MemberRegisterPayment, MemberStudyEvaluation, ThemeActivity, CompanyMemberRecommen
 CREATE TABLE [Register_Member] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [RegisterID] nvarchar(50) NULL,
@@ -737,7 +710,6 @@ CREATE TABLE [Register_Member] (
 );
 GO
 
--- Register_MemberCompany: Member.QueryMemberCompany (internal units)
 CREATE TABLE [Register_MemberCompany] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberCompanyID] bigint NULL,
@@ -745,7 +717,6 @@ CREATE TABLE [Register_MemberCompany] (
 );
 GO
 
--- Register_MemberRegister: MemberRegisterPayment, Member.GetMemberMobile/QueryForReport (training registrations)
 CREATE TABLE [Register_MemberRegister] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [RegisterID] nvarchar(50) NULL,
@@ -758,7 +729,6 @@ CREATE TABLE [Register_MemberRegister] (
 );
 GO
 
--- Register_MemberRegisterPayment: MemberRegisterPayment.Query, QueryForshenzhen; payment procedures
 CREATE TABLE [Register_MemberRegisterPayment] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberRegisterID] bigint NULL,
@@ -778,7 +748,6 @@ CREATE TABLE [Register_MemberRegisterPayment] (
 );
 GO
 
--- Register_MemberRegisterTrainingClass: Member.QueryTaxRegistByMRID, GetMemberMobile; MemberRegisterPayment
 CREATE TABLE [Register_MemberRegisterTrainingClass] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberRegisterID] bigint NULL,
@@ -786,7 +755,6 @@ CREATE TABLE [Register_MemberRegisterTrainingClass] (
 );
 GO
 
--- Register_MemberStudyEvaluation: MemberStudyEvaluation (training evaluations)
 CREATE TABLE [Register_MemberStudyEvaluation] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberID] bigint NULL,
@@ -799,7 +767,6 @@ CREATE TABLE [Register_MemberStudyEvaluation] (
 );
 GO
 
--- Register_ReportPrintMap: MemberRegisterPayment.Query (print map per resource), QueryForReport (ViewDept)
 CREATE TABLE [Register_ReportPrintMap] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [resourceId] bigint NULL,
@@ -807,7 +774,6 @@ CREATE TABLE [Register_ReportPrintMap] (
 );
 GO
 
--- Register_Review: Review (review activities)
 CREATE TABLE [Register_Review] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ReviewName] nvarchar(200) NULL,
@@ -821,7 +787,6 @@ CREATE TABLE [Register_Review] (
 );
 GO
 
--- Register_ReviewRank: CompanyDeveloperInfo.SearchReviewRank, ReviewRankAddSorce
 CREATE TABLE [Register_ReviewRank] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ReviewID] bigint NULL,
@@ -831,7 +796,6 @@ CREATE TABLE [Register_ReviewRank] (
 );
 GO
 
--- Register_ReviewRatePayList: CompanyDeveloperInfo.GetBillsByRegistID, DelBill; Register_Review_RatePaySave
 CREATE TABLE [Register_ReviewRatePayList] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ReviewRegistID] bigint NULL,
@@ -844,7 +808,6 @@ CREATE TABLE [Register_ReviewRatePayList] (
 );
 GO
 
--- Register_ReviewRegister: Review.DelReview (registrations for a review)
 CREATE TABLE [Register_ReviewRegister] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ReviewID] bigint NULL,
@@ -853,7 +816,6 @@ CREATE TABLE [Register_ReviewRegister] (
 );
 GO
 
--- Register_TeacherCourse: TrainingTeacher.GetCourse, GetTeachers; Register_TeacherCourseSave
 CREATE TABLE [Register_TeacherCourse] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [TeacherID] bigint NULL,
@@ -861,7 +823,6 @@ CREATE TABLE [Register_TeacherCourse] (
 );
 GO
 
--- Register_ThemeActivity: ThemeActivity (table name given by the page; Register_ThemeActivitySave)
 CREATE TABLE [Register_ThemeActivity] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [WebResourceActivityID] bigint NULL,
@@ -877,7 +838,6 @@ CREATE TABLE [Register_ThemeActivity] (
 );
 GO
 
--- Register_ThemeActivityItem: ThemeActivity.GetActivityItem, SaveItem, Delete; Register_ThemeActivitySave
 CREATE TABLE [Register_ThemeActivityItem] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ThemeActivityID] bigint NULL,
@@ -892,7 +852,6 @@ CREATE TABLE [Register_ThemeActivityItem] (
 );
 GO
 
--- Register_TrainingCategory: Category (training courses); Register_Category_Save
 CREATE TABLE [Register_TrainingCategory] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [TrainingCode] nvarchar(100) NULL,
@@ -919,7 +878,6 @@ CREATE TABLE [Register_TrainingCategory] (
 );
 GO
 
--- Register_TrainingClass: MemberStudyEvaluation, MemberRegisterPayment, Member.GetMemberMobile
 CREATE TABLE [Register_TrainingClass] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [resourceid] bigint NULL,
@@ -930,7 +888,6 @@ CREATE TABLE [Register_TrainingClass] (
 );
 GO
 
--- Register_TrainingClassStudent: Member.QueryTrainingMember, QueryTaxRegistByMRID, GetMemberMobile; MemberRegisterPayment.QueryForshenzhen
 CREATE TABLE [Register_TrainingClassStudent] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [MemberRegisterTrainingClassID] bigint NULL,
@@ -942,7 +899,6 @@ CREATE TABLE [Register_TrainingClassStudent] (
 );
 GO
 
--- Register_TrainingExam: Category.GetExamsByCateID; Register_Category_Save
 CREATE TABLE [Register_TrainingExam] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [TrainingCategoryID] bigint NULL,
@@ -951,7 +907,6 @@ CREATE TABLE [Register_TrainingExam] (
 );
 GO
 
--- Register_TrainingTeacher: TrainingTeacher (training teachers)
 CREATE TABLE [Register_TrainingTeacher] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [TeacherName] nvarchar(50) NULL,
@@ -970,14 +925,12 @@ CREATE TABLE [Register_TrainingTeacher] (
 );
 GO
 
--- Register_TrainingTerm: MemberRegisterPayment.Query, QueryForshenzhen
 CREATE TABLE [Register_TrainingTerm] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [TrainingClassID] bigint NULL
 );
 GO
 
--- Register_WebResourceActivity: RegisterCreditInfo, CompanyDeveloperInfo, IntegrityActivity, ThemeActivity (declarations per resource)
 CREATE TABLE [Register_WebResourceActivity] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ResourceID] bigint NULL,
@@ -1005,14 +958,12 @@ CREATE TABLE [Register_WebResourceActivity] (
 );
 GO
 
--- system_company: CompanyDeveloperInfo.UpdateNumArea (site's company id)
 CREATE TABLE [system_company] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [companyid] bigint NULL
 );
 GO
 
--- System_Department: CompanyMember.Get (WorkDeptName)
 CREATE TABLE [System_Department] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [DepartmentID] bigint NULL,
@@ -1020,7 +971,6 @@ CREATE TABLE [System_Department] (
 );
 GO
 
--- System_ParamValue: system parameters: Member, RegisterCreditInfo, CompanyMemberRecommen, CompanyDeveloperInfo, MemberRegisterPayment
 CREATE TABLE [System_ParamValue] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ParamTypeID] varchar(50) NULL,
@@ -1032,7 +982,6 @@ CREATE TABLE [System_ParamValue] (
 );
 GO
 
--- System_Users: back-office users: Review, CompanyMember, CompanyMemberRecommen, MemberRegisterPayment, CompanyDeveloperInfo
 CREATE TABLE [System_Users] (
     UserID bigint IDENTITY(1,1) PRIMARY KEY,
     [ID] bigint NULL,
@@ -1040,7 +989,6 @@ CREATE TABLE [System_Users] (
 );
 GO
 
--- Web_Menu: WebMenu.query, querySonMenuId
 CREATE TABLE [Web_Menu] (
     MenuID varchar(50) NOT NULL PRIMARY KEY,
     [MenuName] nvarchar(100) NULL,
@@ -1055,7 +1003,6 @@ CREATE TABLE [Web_Menu] (
 );
 GO
 
--- WEB_Resource: RegisterCreditInfo.getCreditList, IntegrityActivity, CompanyDeveloperInfo, MemberRegisterPayment (site resources/activities)
 CREATE TABLE [WEB_Resource] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [resourceId] bigint NULL,
@@ -1065,7 +1012,6 @@ CREATE TABLE [WEB_Resource] (
 );
 GO
 
--- Wygl_Charge_CalcError: CompanyDeveloperInfo.GetProjectError, CopyUpProject (import errors)
 CREATE TABLE [Wygl_Charge_CalcError] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [ChargeItemTypeID] varchar(50) NULL,
@@ -1074,7 +1020,6 @@ CREATE TABLE [Wygl_Charge_CalcError] (
 );
 GO
 
--- wygl_charge_syssubject: MemberRegisterPayment.Query (charge subjects)
 CREATE TABLE [wygl_charge_syssubject] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [SubjectCode] varchar(50) NULL,

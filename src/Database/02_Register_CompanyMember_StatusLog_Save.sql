@@ -1,10 +1,7 @@
--- Register_CompanyMember_StatusLog_Save: writes one Register_CompanyMember_StatusLog row per id given.
--- Called by CompanyMember (Save/SocSave/SuppSave/PersonSave: @MemberIDs, @StatusType=1) and
--- CompanyMemberRecommen (SaveRecommen/QuitMember: @StatusIDs = application ids, @StatusType=2).
--- @MemberIDs: comma list of member ids; the log takes the member's latest status row
---   (Register_CompanyMemberRecommen when @StatusType is 2 or 3, else Register_CompanyMember_Status).
--- @StatusIDs: comma list of status row ids of that same table; the log takes the row's member.
--- The label stored is worked out from @StatusType and @Status.
+-- 会员单位状态日志：按所给ID各写一条 Register_CompanyMember_StatusLog
+-- @MemberIDs：会员ID，逗号分隔，取该会员最新的状态记录（@StatusType 为2、3时取理事申请，否则取 Register_CompanyMember_Status）
+-- @StatusIDs：上述状态记录的ID，逗号分隔
+-- 状态名称由 @StatusType 和 @Status 得出
 CREATE PROCEDURE [Register_CompanyMember_StatusLog_Save]
     @MemberIDs nvarchar(4000) = NULL,
     @StatusIDs nvarchar(4000) = NULL,

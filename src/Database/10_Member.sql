@@ -1,7 +1,7 @@
--- RegisterManagerLib.Member: member paging, password recovery by question, training registrations, member import.
+-- 会员分页、密码找回、学员报名、按手机导入会员
 
--- Page of members. @PageIndex counts from 0; @Condition is ' and ...' on the member (A);
--- @OrderBy is a column list without ORDER BY. First table: the page, second: the total count.
+-- 会员分页：@PageIndex 从0起；@Condition 为 ' and ...'（会员表 A）；@OrderBy 不含 ORDER BY
+-- 第一个表为当页记录，第二个表为总数
 CREATE PROCEDURE Register_Member_GetByQuery
     @PageIndex int,
     @PageSize int,
@@ -23,8 +23,7 @@ BEGIN
 END
 GO
 
--- Password recovery by question: the member's company application must name the same
--- legal representative (Corporation) and general manager. Gives the stored (encrypted) Password.
+-- 按问题找回密码：会员单位申请中的法人代表和总经理须一致，返回加密后的密码
 CREATE PROCEDURE Register_Member_RetakePwd
     @ErrMsg nvarchar(500) OUTPUT,
     @RegisterID varchar(50),
@@ -50,7 +49,7 @@ BEGIN
 END
 GO
 
--- The students of one registration, with their member data and class.
+-- 一次报名的学员及其会员信息和班级
 CREATE PROCEDURE Register_TrainingClassStudent_GetByMemberRegisterID
     @MemberRegisterID bigint
 AS
@@ -67,9 +66,8 @@ BEGIN
 END
 GO
 
--- Students registered for training classes, for the report: a student (a), the student's
--- member (b), the class registration (c), the class (d), the registration (e), the member who
--- registered (a2), the class's print map (map). @Condition is ' and ...', @OrderBy ' Order by ...'.
+-- 学员报名报表：a 学员，b 学员会员，c 班级报名，d 班级，e 报名，a2 报名会员，map 打印对照
+-- @Condition 为 ' and ...'，@OrderBy 为 ' Order by ...'
 CREATE PROCEDURE Register_MemberRegister_QueryForReport
     @Condition nvarchar(2000),
     @OrderBy nvarchar(800)
@@ -94,8 +92,7 @@ BEGIN
 END
 GO
 
--- Member import by mobile: the member with this mobile is updated, else one is added
--- with the mobile as its login. Returns the member's ID.
+-- 按手机导入会员：有该手机的会员则修改，否则以手机为帐号新增，返回会员ID
 CREATE PROCEDURE Register_Member_ByPhoneUp
     @ErrMsg nvarchar(500) OUTPUT,
     @Mobile varchar(50),

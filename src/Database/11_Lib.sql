@@ -1,9 +1,7 @@
--- RegisterManagerLib: payments (MemberRegisterPayment), training teachers (TrainingTeacher).
+-- 报名缴费、培训讲师
 
--- A payment for a registration. MemberRegisterTrainingClassID keeps the registration's ID too:
--- MemberRegisterPayment.Query joins it to Register_MemberRegister.ID.
--- Status: 1 collected, 2 reversed, 3 the reversing entry, 4 reversed and collected again.
--- Refusals raise their message (Pay returns Code#Message).
+-- 报名缴费：MemberRegisterTrainingClassID 同时存报名ID（供 MemberRegisterPayment.Query 关联）
+-- 状态：1 已收，2 已冲红，3 冲红记录，4 冲红后重收；不允许时抛出错误信息
 CREATE PROCEDURE Register_MemberRegisterPaymentAdd
     @MemberRegisterID bigint,
     @TrainingClassID varchar(50),
@@ -51,7 +49,7 @@ BEGIN
 END
 GO
 
--- Reverses a collected payment: a reversing entry with the negative amounts, the payment marked reversed.
+-- 冲红：写一条金额为负的冲红记录，原记录标为已冲红
 CREATE PROCEDURE Register_MemberRegisterPaymentCancel
     @MemberRegisterPaymentID bigint,
     @UserID bigint
@@ -90,7 +88,7 @@ BEGIN
 END
 GO
 
--- Collects a reversed payment again: a new collected payment with its amounts.
+-- 重收：冲红后的缴费重新收取
 CREATE PROCEDURE Register_MemberRegisterPaymentRePay
     @ID bigint,
     @UserID bigint
@@ -129,8 +127,8 @@ BEGIN
 END
 GO
 
--- Training teachers by page. @PageIndex counts from 0; @Condition is ' and ...' on the teacher (a);
--- @OrderBy is a column list without ORDER BY. First table: the page, second: the total count.
+-- 讲师分页：@PageIndex 从0起；@Condition 为 ' and ...'（讲师表 a）；@OrderBy 不含 ORDER BY
+-- 第一个表为当页记录，第二个表为总数
 CREATE PROCEDURE Register_TrainingTeacher_GetByQuery
     @PageIndex int,
     @PageSize int,
@@ -150,8 +148,7 @@ BEGIN
 END
 GO
 
--- The teacher's courses: @CourseStr is the course IDs joined by commas; they replace the teacher's
--- courses (unknown courses are left out).
+-- 讲师课程：@CourseStr 为课程ID，逗号分隔，替换讲师原有课程（不存在的课程不计）
 CREATE PROCEDURE Register_TeacherCourseSave
     @ID bigint,
     @CourseStr text

@@ -1,11 +1,8 @@
--- Company members (CompanyMember) and council member applications (CompanyMemberRecommen).
--- Paging procedures: @PageIndex counts from 0; @Condition is ' and ...' on the aliases used below;
--- @OrderBy is a column list without ORDER BY. First table: the page, second: the total count.
--- Application status (Register_CompanyMemberRecommen.status, CompanyMemberRecommen.GetStatusStr):
--- 0 not submitted, 1 submitted, 2 first review refused, 3 waiting for the self-recommendation form,
--- 4 waiting for the council, 5 council refused, 6 waiting for the fee, 7 fee received.
+-- 会员单位、理事申请
+-- 分页：@PageIndex 从0起；@Condition 为 ' and ...'；@OrderBy 不含 ORDER BY；第一个表为当页记录，第二个表为总数
+-- 申请状态：0 未提交，1 已提交，2 初审不通过，3 待交自荐表，4 待理事会审核，5 理事会不通过，6 待缴费，7 已缴费
 
--- Members with their status: A Register_CompanyMember, B its status row, C the site member.
+-- 会员单位及状态：A 会员单位，B 状态，C 网站会员
 CREATE PROCEDURE Register_CompanyMember_Query
     @Condition nvarchar(800)
 AS
@@ -24,7 +21,7 @@ BEGIN
 END
 GO
 
--- A page of members with the columns CompanyMember.ConvertEntity reads.
+-- 会员单位分页
 CREATE PROCEDURE Register_CompanyMember_GetByQuery
     @PageIndex int,
     @PageSize int,
@@ -61,7 +58,7 @@ BEGIN
 END
 GO
 
--- A page of council applications: A the application, C the site member, D its company member, F its status row.
+-- 理事申请分页：A 申请，C 网站会员，D 会员单位，F 状态
 CREATE PROCEDURE Register_CompanyMemberRecommen_GetByQuery
     @PageIndex int,
     @PageSize int,
@@ -91,7 +88,7 @@ BEGIN
 END
 GO
 
--- Submits an application (status 0, or 2 after a refused first review) for the first review: @Status must be 1.
+-- 提交申请（状态0，或初审不通过后）：@Status 须为1
 CREATE PROCEDURE Register_CompanyMemberRecommen_Submit
     @ErrMsg nvarchar(100) OUTPUT,
     @ID bigint,
@@ -122,8 +119,8 @@ BEGIN
 END
 GO
 
--- Reviews an application: first review 1 -> 2 (refused) or 3 (passed), council 4 -> 5 or 6, fee 6 -> 7.
--- At 7 the member's status row takes the council type and points at this application.
+-- 审核：初审 1 -> 2（不通过）或 3，理事会 4 -> 5 或 6，缴费 6 -> 7
+-- 到7时会员状态改为理事类别，并指向本申请
 CREATE PROCEDURE Register_CompanyMemberRecommen_Audit
     @ErrMsg nvarchar(100) OUTPUT,
     @RecommenID bigint,
@@ -176,7 +173,7 @@ BEGIN
 END
 GO
 
--- The member uploads the self-recommendation form of its application: 3 -> 4.
+-- 上传自荐表：3 -> 4
 CREATE PROCEDURE Register_CompanyMemberRecommen_Upload
     @ErrMsg nvarchar(100) OUTPUT,
     @RecommenID bigint,
@@ -208,7 +205,7 @@ BEGIN
 END
 GO
 
--- Records the express (or hand delivery) of an application's certificate.
+-- 证书快递（或自取）登记
 CREATE PROCEDURE Register_CompanyMemberRecommon_SendExp
     @RecommonID bigint,
     @IsSend int,

@@ -1,6 +1,6 @@
--- Company member projects: paging of the new (中物协) and Wuhan projects.
--- @PageIndex counts from 0; @Condition is ' and ...' on the project (a) or its member (b);
--- @OrderBy is a column list without ORDER BY. First table: the page, second: the total count.
+-- 会员单位项目：中物协项目、武汉项目分页
+-- @PageIndex 从0起；@Condition 为 ' and ...'（项目 a 或会员单位 b）；@OrderBy 不含 ORDER BY
+-- 第一个表为当页记录，第二个表为总数
 CREATE PROCEDURE Register_CompanyMemberNewProject_GetByQuery
     @PageIndex int,
     @PageSize int,

@@ -1,9 +1,7 @@
--- Training courses, theme activities, developer company reports and review fee bills.
+-- 培训课程、主题活动、开发企业申报、评审费用
 
--- Category.CategorySave: saves a course (@ID 0 = new) with its teachers (@TeacherIDS, comma-separated),
--- its exam list (@ExamStr: comma-separated "examID_type" pairs) and its sign-in/sign-off times.
--- RETURN -2: the class code (@TrainingCode) is used by another course;
--- RETURN -3: an exam subject of the list belongs to another course, its code given as the result table.
+-- 保存课程（@ID 为0时新增）及讲师（@TeacherIDS，逗号分隔）、考试（@ExamStr：“考试ID_类型”，逗号分隔）、签到签退时间
+-- 返回 -2：班级编号已被其他课程使用；返回 -3：考试科目属其他课程，结果表为该课程编号
 CREATE PROCEDURE Register_Category_Save
     @ID bigint,
     @TrainingCode nvarchar(100),
@@ -93,11 +91,9 @@ BEGIN
 END
 GO
 
--- ThemeActivity.Save: saves a theme activity (@ID 0 = new, with its Register_WebResourceActivity row)
--- and its items from @ItemStr: <root><item ID="" City="" AreaName="" Content="" ContentDate="" OtherUnit=""
--- ItemType="" Contacter="" Telephone="" />...</root>. An item with an ID is changed, one without is new
--- (left out when it is blank), and the activity's items missing from the list are dropped.
--- Result table: the activity's ID.
+-- 保存主题活动（@ID 为0时新增，并建申报记录）及 @ItemStr 中的明细：
+-- <root><item ID="" City="" AreaName="" Content="" ContentDate="" OtherUnit="" ItemType="" Contacter="" Telephone="" />...</root>
+-- 有ID的修改，无ID的新增（空行不计），不在列表中的删除；结果表为活动ID
 CREATE PROCEDURE Register_ThemeActivitySave
     @ID bigint,
     @CompanyName nvarchar(50),
@@ -172,10 +168,8 @@ BEGIN
 END
 GO
 
--- CompanyDeveloperInfo.CopyProject: copies the projects of the member's previous report (the latest report
--- of @MemberID before @developId) into report @developId. @type 1 replaces this report's projects,
--- any other value adds only the projects whose name this report has not got yet.
--- RETURN -1 when the member has no previous report.
+-- 复制上次申报的项目：取会员 @MemberID 在 @developId 之前最近的申报
+-- @type 为1时替换本次项目，否则只加本次没有的项目名称；无上次申报返回 -1
 CREATE PROCEDURE Register_CompanyProject_Copy
     @MemberID int,
     @developId int,
@@ -205,9 +199,8 @@ BEGIN
 END
 GO
 
--- CompanyDeveloperInfo.GetOldProject: the projects of the member's previous report (the latest one before
--- report @developId of activity @ActivityID) that report @developId has not got unchanged
--- (same name, place, address, property types and award).
+-- 上次申报（@ActivityID 活动中 @developId 之前最近的一次）中本次没有或有变化的项目
+-- （比较名称、区域、地址、物业类型、获奖）
 CREATE PROCEDURE Register_CompanyProject_Diff
     @ActivityID int,
     @developId int
@@ -231,8 +224,7 @@ BEGIN
 END
 GO
 
--- CompanyDeveloperInfo.SaveBill: saves a fee bill line (@ID 0 = new) of review registration @ReviewRegistID
--- and gives the saved line as the result table. RETURN -9010 with @ErrMsg when the registration does not exist.
+-- 保存评审费用明细（@ID 为0时新增），结果表为保存后的记录；报名不存在返回 -9010 及 @ErrMsg
 CREATE PROCEDURE Register_Review_RatePaySave
     @ID bigint,
     @ReviewRegistID bigint,
