@@ -135,14 +135,12 @@ namespace COSystemLib
         private static int CallProcedure(TSqlSession session, string procName, ParameterList pl)
         {
             var args = new List<TSqlArgument>();
-            SqlParameter returnParameter = null;
             if (pl != null)
                 for (int i = 0; i < pl.Count; i++)
                 {
                     SqlParameter p = pl.getParameter(i);
-                    if (p.Direction == ParameterDirection.ReturnValue) { returnParameter = p; continue; }
                     var a = new TSqlArgument { Name = Name(p), Value = ParameterValue(p) };
-                    if (p.Direction == ParameterDirection.Output || p.Direction == ParameterDirection.InputOutput)
+                    if (p.Direction == ParameterDirection.Output)
                     {
                         a.IsOutput = true;
                         SqlParameter target = p;
@@ -151,7 +149,6 @@ namespace COSystemLib
                     args.Add(a);
                 }
             long ret = Convert.ToInt64(TSqlValue.Convert(TSqlRunner.Call(procName, args, session), new TSqlType { Name = "int" }, -1));
-            if (returnParameter != null) returnParameter.Value = (int)ret;
             return ret != 0 ? (int)ret : 100;
         }
 

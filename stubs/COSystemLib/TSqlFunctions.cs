@@ -42,7 +42,7 @@ namespace COSystemLib
         public bool IsFloat { get { return Name == "float" || Name == "real" || Name == "double"; } }
         public bool IsDate { get { return Name == "datetime" || Name == "smalldatetime" || Name == "date" || Name == "datetime2" || Name == "datetimeoffset" || Name == "time"; } }
         public bool IsBit { get { return Name == "bit"; } }
-        public bool IsText { get { return Name.Contains("char") || Name == "text" || Name == "ntext" || Name == "sysname" || Name == "uniqueidentifier" || Name == "xml"; } }
+        public bool IsText { get { return Name.Contains("char") || Name == "text" || Name == "ntext" || Name == "uniqueidentifier" || Name == "xml"; } }
     }
 
     internal static class TSqlValue
@@ -196,30 +196,13 @@ namespace COSystemLib
         {
             switch (style)
             {
-                case 1: return d.ToString("MM/dd/yy", Inv);
-                case 101: return d.ToString("MM/dd/yyyy", Inv);
-                case 2: return d.ToString("yy.MM.dd", Inv);
                 case 102: return d.ToString("yyyy.MM.dd", Inv);
-                case 3: return d.ToString("dd/MM/yy", Inv);
-                case 103: return d.ToString("dd/MM/yyyy", Inv);
-                case 104: return d.ToString("dd.MM.yyyy", Inv);
-                case 105: return d.ToString("dd-MM-yyyy", Inv);
-                case 8: case 108: case 24: return d.ToString("HH:mm:ss", Inv);
-                case 10: return d.ToString("MM-dd-yy", Inv);
-                case 110: return d.ToString("MM-dd-yyyy", Inv);
-                case 11: return d.ToString("yy/MM/dd", Inv);
-                case 111: return d.ToString("yyyy/MM/dd", Inv);
-                case 12: return d.ToString("yyMMdd", Inv);
-                case 112: return d.ToString("yyyyMMdd", Inv);
                 case 20: case 120: return d.ToString("yyyy-MM-dd HH:mm:ss", Inv);
-                case 21: case 121: case 25: return d.ToString("yyyy-MM-dd HH:mm:ss.fff", Inv);
-                case 23: return d.ToString("yyyy-MM-dd", Inv);
-                case 126: case 127: return d.ToString("yyyy-MM-ddTHH:mm:ss.fff", Inv);
                 default: return d.ToString("MMM dd yyyy h:mmtt", Inv);
             }
         }
 
-        public static string XmlEscape(string s, bool attribute)
+        public static string XmlEscape(string s)
         {
             var sb = new StringBuilder();
             foreach (char c in s)
@@ -227,7 +210,7 @@ namespace COSystemLib
                 if (c == '&') sb.Append("&amp;");
                 else if (c == '<') sb.Append("&lt;");
                 else if (c == '>') sb.Append("&gt;");
-                else if (c == '"' && attribute) sb.Append("&quot;");
+                else if (c == '"') sb.Append("&quot;");
                 else if (c == '\r') sb.Append("&#x0D;");
                 else sb.Append(c);
             }
@@ -239,16 +222,7 @@ namespace COSystemLib
             switch (part.ToLowerInvariant())
             {
                 case "year": case "yy": case "yyyy": return "year";
-                case "quarter": case "qq": case "q": return "quarter";
-                case "month": case "mm": case "m": return "month";
-                case "dayofyear": case "dy": case "y": return "dayofyear";
-                case "day": case "dd": case "d": return "day";
-                case "week": case "wk": case "ww": return "week";
-                case "weekday": case "dw": case "w": return "weekday";
                 case "hour": case "hh": return "hour";
-                case "minute": case "mi": case "n": return "minute";
-                case "second": case "ss": case "s": return "second";
-                case "millisecond": case "ms": return "millisecond";
                 default: throw new TSqlException("'" + part + "' is not a recognized datepart option.", 155);
             }
         }
@@ -258,16 +232,7 @@ namespace COSystemLib
             switch (DatePartName(part))
             {
                 case "year": return d.Year;
-                case "quarter": return (d.Month - 1) / 3 + 1;
-                case "month": return d.Month;
-                case "dayofyear": return d.DayOfYear;
-                case "day": return d.Day;
-                case "week": return (d.DayOfYear + (int)new DateTime(d.Year, 1, 1).DayOfWeek - 1) / 7 + 1;
-                case "weekday": return (int)d.DayOfWeek + 1;
-                case "hour": return d.Hour;
-                case "minute": return d.Minute;
-                case "second": return d.Second;
-                default: return d.Millisecond;
+                default: return d.Hour;
             }
         }
 
@@ -276,34 +241,11 @@ namespace COSystemLib
             switch (DatePartName(part))
             {
                 case "year": return b.Year - a.Year;
-                case "quarter": return (b.Year - a.Year) * 4 + (b.Month - 1) / 3 - (a.Month - 1) / 3;
-                case "month": return (b.Year - a.Year) * 12 + b.Month - a.Month;
-                case "week": return (long)Math.Floor((b.Date.AddDays(-(int)b.DayOfWeek) - a.Date.AddDays(-(int)a.DayOfWeek)).TotalDays / 7);
-                case "dayofyear": case "day": case "weekday": return (long)(b.Date - a.Date).TotalDays;
-                case "hour": return (long)Math.Round((Trunc(b, TimeSpan.TicksPerHour) - Trunc(a, TimeSpan.TicksPerHour)).TotalHours);
-                case "minute": return (long)Math.Round((Trunc(b, TimeSpan.TicksPerMinute) - Trunc(a, TimeSpan.TicksPerMinute)).TotalMinutes);
-                case "second": return (long)Math.Round((Trunc(b, TimeSpan.TicksPerSecond) - Trunc(a, TimeSpan.TicksPerSecond)).TotalSeconds);
-                default: return (long)(b - a).TotalMilliseconds;
+                default: return (long)Math.Round((Trunc(b, TimeSpan.TicksPerHour) - Trunc(a, TimeSpan.TicksPerHour)).TotalHours);
             }
         }
 
         static DateTime Trunc(DateTime d, long ticks) { return new DateTime(d.Ticks - d.Ticks % ticks); }
-
-        public static DateTime DateAdd(string part, long n, DateTime d)
-        {
-            switch (DatePartName(part))
-            {
-                case "year": return d.AddYears((int)n);
-                case "quarter": return d.AddMonths((int)n * 3);
-                case "month": return d.AddMonths((int)n);
-                case "week": return d.AddDays(n * 7);
-                case "hour": return d.AddHours(n);
-                case "minute": return d.AddMinutes(n);
-                case "second": return d.AddSeconds(n);
-                case "millisecond": return d.AddMilliseconds(n);
-                default: return d.AddDays(n);
-            }
-        }
 
         public static bool IsNumeric(object v)
         {
@@ -390,12 +332,6 @@ namespace COSystemLib
         protected override object Call(object[] a) { return DateTime.Now; }
     }
 
-    [SqliteFunction(Name = "tsql_getutcdate", Arguments = 0, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlGetUtcDateFunction : TSqlFunction
-    {
-        protected override object Call(object[] a) { return DateTime.UtcNow; }
-    }
-
     [SqliteFunction(Name = "tsql_datediff", Arguments = 3, FuncType = FunctionType.Scalar)]
     internal sealed class TSqlDateDiffFunction : TSqlFunction
     {
@@ -403,16 +339,6 @@ namespace COSystemLib
         {
             if (N(a[1]) || N(a[2])) return null;
             return TSqlValue.DateDiff(S(a[0]), TSqlValue.ToDate(a[1]), TSqlValue.ToDate(a[2]));
-        }
-    }
-
-    [SqliteFunction(Name = "tsql_dateadd", Arguments = 3, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlDateAddFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            if (N(a[1]) || N(a[2])) return null;
-            return TSqlValue.DateAdd(S(a[0]), L(a[1]), TSqlValue.ToDate(a[2]));
         }
     }
 
@@ -432,12 +358,6 @@ namespace COSystemLib
         protected override object Call(object[] a) { return TSqlValue.IsNumeric(a[0]) ? 1L : 0L; }
     }
 
-    [SqliteFunction(Name = "tsql_isdate", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlIsDateFunction : TSqlFunction
-    {
-        protected override object Call(object[] a) { DateTime d; return a[0] is string && TSqlValue.TryDate(a[0], out d) ? 1L : 0L; }
-    }
-
     [SqliteFunction(Name = "tsql_len", Arguments = 1, FuncType = FunctionType.Scalar)]
     internal sealed class TSqlLenFunction : TSqlFunction
     {
@@ -454,30 +374,6 @@ namespace COSystemLib
             int start = a.Length > 2 && !N(a[2]) ? Math.Max((int)L(a[2]), 1) : 1;
             if (start > s.Length) return 0L;
             return (long)(s.IndexOf(find, start - 1, StringComparison.OrdinalIgnoreCase) + 1);
-        }
-    }
-
-    [SqliteFunction(Name = "tsql_left", Arguments = 2, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlLeftFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            if (N(a[0]) || N(a[1])) return null;
-            string s = S(a[0]); long n = L(a[1]);
-            if (n < 0) throw new TSqlException("Invalid length parameter passed to the left function.", 536);
-            return n >= s.Length ? s : s.Substring(0, (int)n);
-        }
-    }
-
-    [SqliteFunction(Name = "tsql_right", Arguments = 2, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlRightFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            if (N(a[0]) || N(a[1])) return null;
-            string s = S(a[0]); long n = L(a[1]);
-            if (n < 0) throw new TSqlException("Invalid length parameter passed to the right function.", 536);
-            return n >= s.Length ? s : s.Substring(s.Length - (int)n);
         }
     }
 
@@ -522,98 +418,13 @@ namespace COSystemLib
         }
     }
 
-    [SqliteFunction(Name = "tsql_replicate", Arguments = 2, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlReplicateFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            if (N(a[0]) || N(a[1])) return null;
-            long n = L(a[1]);
-            if (n < 0) return null;
-            var sb = new StringBuilder();
-            for (long i = 0; i < n; i++) sb.Append(S(a[0]));
-            return sb.ToString();
-        }
-    }
-
-    [SqliteFunction(Name = "tsql_reverse", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlReverseFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            if (N(a[0])) return null;
-            char[] c = S(a[0]).ToCharArray();
-            Array.Reverse(c);
-            return new string(c);
-        }
-    }
-
-    [SqliteFunction(Name = "tsql_round", Arguments = -1, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlRoundFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            if (N(a[0]) || N(a[1])) return null;
-            object v = TSqlValue.ToNumber(a[0]);
-            long digits = L(a[1]);
-            bool truncate = a.Length > 2 && !N(a[2]) && L(a[2]) != 0;
-            double d = Convert.ToDouble(v, TSqlValue.Inv);
-            double f = Math.Pow(10, digits);
-            double r = truncate ? Math.Truncate(d * f) / f : Math.Round(d * f, MidpointRounding.AwayFromZero) / f;
-            if (digits >= 0) r = Math.Round(r, (int)Math.Min(digits, 15));
-            if (v is long) return (long)r;
-            return r;
-        }
-    }
-
-    [SqliteFunction(Name = "tsql_newid", Arguments = 0, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlNewIdFunction : TSqlFunction
-    {
-        protected override object Call(object[] a) { return Guid.NewGuid().ToString().ToUpperInvariant(); }
-    }
-
-    [SqliteFunction(Name = "tsql_concat", Arguments = -1, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlConcatFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            var sb = new StringBuilder();
-            foreach (object v in a) if (!N(v)) sb.Append(S(v));
-            return sb.ToString();
-        }
-    }
-
-    [SqliteFunction(Name = "tsql_str", Arguments = -1, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlStrFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            if (N(a[0])) return null;
-            int len = a.Length > 1 ? (int)L(a[1]) : 10, dec = a.Length > 2 ? (int)L(a[2]) : 0;
-            string s = Convert.ToDouble(TSqlValue.ToNumber(a[0]), TSqlValue.Inv).ToString("F" + dec, TSqlValue.Inv);
-            return s.Length > len ? new string('*', len) : s.PadLeft(len);
-        }
-    }
-
     /// <summary>FOR XML: one attribute (name="value"), empty for NULL.</summary>
     [SqliteFunction(Name = "tsql_xattr", Arguments = 2, FuncType = FunctionType.Scalar)]
     internal sealed class TSqlXmlAttributeFunction : TSqlFunction
     {
         protected override object Call(object[] a)
         {
-            return N(a[1]) ? "" : " " + S(a[0]) + "=\"" + TSqlValue.XmlEscape(S(a[1]), true) + "\"";
-        }
-    }
-
-    /// <summary>FOR XML: one element (&lt;name&gt;value&lt;/name&gt;), or text when the name is empty; empty for NULL.</summary>
-    [SqliteFunction(Name = "tsql_xelem", Arguments = 2, FuncType = FunctionType.Scalar)]
-    internal sealed class TSqlXmlElementFunction : TSqlFunction
-    {
-        protected override object Call(object[] a)
-        {
-            if (N(a[1])) return "";
-            string name = S(a[0]), text = TSqlValue.XmlEscape(S(a[1]), false);
-            return name.Length == 0 ? text : "<" + name + ">" + text + "</" + name + ">";
+            return N(a[1]) ? "" : " " + S(a[0]) + "=\"" + TSqlValue.XmlEscape(S(a[1])) + "\"";
         }
     }
 
@@ -647,14 +458,6 @@ namespace COSystemLib
             path = Regex.Replace(path, @"(^|[(,|\[\s])/(?=[/\w*@(])", "$1/__r/");
             try { return context.CreateNavigator().Evaluate(path); }
             catch (System.Xml.XPath.XPathException e) { throw new TSqlException("XQuery: " + e.Message, 2209); }
-        }
-
-        /// <summary>value(path, type): the path must give one node at most, as SQL Server checks before running it.</summary>
-        public static void CheckSingleton(string path)
-        {
-            path = path.Trim();
-            if (!Regex.IsMatch(path, @"^(\(.*\)\s*\[\s*\d+\s*\]|\.|(\./)?@[\w:]+|(?!text\(|node\()[\w:-]+\(.*\))$", RegexOptions.Singleline))
-                throw new TSqlException("XQuery [value()]: 'value()' requires a singleton (or empty sequence), found operand of type 'xdt:untypedAtomic *'", 2389);
         }
     }
 

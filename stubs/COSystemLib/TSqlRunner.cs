@@ -35,9 +35,7 @@ namespace COSystemLib
         public readonly List<DataTable> Results = new List<DataTable>();
         public int TranCount;
         public object Identity = DBNull.Value;
-        public long RowCount;
         public int Depth;
-        public readonly HashSet<string> Savepoints = new HashSet<string>();
         int counter;
         readonly Dictionary<string, List<TSqlColumn>> columns = new Dictionary<string, List<TSqlColumn>>(StringComparer.OrdinalIgnoreCase);
 
@@ -46,7 +44,6 @@ namespace COSystemLib
             "CREATE TABLE IF NOT EXISTS [Report_Definition] ([ID] INTEGER PRIMARY KEY AUTOINCREMENT, [MenuID] nvarchar(50) COLLATE NOCASE, [ReportName] nvarchar(200) COLLATE NOCASE, [Template] ntext COLLATE NOCASE)",
             "CREATE TABLE IF NOT EXISTS [System_OperationLog] ([ID] INTEGER PRIMARY KEY AUTOINCREMENT, [UserID] nvarchar(50) COLLATE NOCASE, [Content] ntext COLLATE NOCASE, [CreateDate] datetime)"
         };
-        public static readonly string[] OwnTableNames = { "Report_Definition", "System_OperationLog" };
 
         public TSqlSession(string connectionString)
         {
@@ -107,13 +104,6 @@ namespace COSystemLib
         }
 
         public void Forget() { columns.Clear(); }
-
-        public bool ObjectExists(string name)
-        {
-            name = name.Replace("[", "").Replace("]", "");
-            name = name.Substring(name.LastIndexOf('.') + 1);
-            return Convert.ToInt64(Scalar("SELECT (SELECT count(*) FROM sqlite_master WHERE name = @a0 COLLATE NOCASE) + (SELECT count(*) FROM sqlite_temp_master WHERE name = @a0 COLLATE NOCASE) + (SELECT count(*) FROM __Procedure WHERE Name = @a0)", name)) > 0;
-        }
     }
 
     /// <summary>The scope of a batch or a procedure call: its variables and table variables.</summary>
@@ -125,7 +115,6 @@ namespace COSystemLib
         public object ScopeIdentity = DBNull.Value;
         public object ReturnValue;
         public readonly Stack<TSqlException> Errors = new Stack<TSqlException>();
-        public string ProcedureName;
 
         public TSqlFrame(TSqlSession session) { Session = session; }
 
@@ -146,8 +135,7 @@ namespace COSystemLib
         public void Declare(string name, string typeText, object value)
         {
             var t = TSqlType.Parse(typeText);
-            if (t.IsText && t.Length == -1 && t.Name != "text" && t.Name != "ntext" && t.Name != "xml" && t.Name != "uniqueidentifier" && t.Name != "sysname") t.Length = 1;
-            if (t.Name == "sysname") t.Length = 128;
+            if (t.IsText && t.Length == -1 && t.Name != "text" && t.Name != "ntext" && t.Name != "xml" && t.Name != "uniqueidentifier") t.Length = 1;
             Vars[name] = new TSqlVariable { Type = t, TypeText = typeText };
             Set(name, value);
         }
@@ -164,20 +152,8 @@ namespace COSystemLib
             switch (key)
             {
                 case "@@identity": return Session.Identity;
-                case "@@rowcount": return Session.RowCount;
-                case "@@trancount": return (long)Session.TranCount;
-                case "@@error": return 0L;
-                case "@@fetch_status": return -1L;
-                case "@@spid": return 1L;
-                case "@@version": return "SQLite stand-in for SQL Server";
-                case "@@servername": return "localhost";
                 case "scope_identity": return ScopeIdentity;
                 case "error_message": return Errors.Count > 0 ? (object)Errors.Peek().Message : DBNull.Value;
-                case "error_number": return Errors.Count > 0 ? (object)(long)Errors.Peek().Number : DBNull.Value;
-                case "error_severity": return Errors.Count > 0 ? (object)16L : DBNull.Value;
-                case "error_state": return Errors.Count > 0 ? (object)1L : DBNull.Value;
-                case "error_line": return Errors.Count > 0 ? (object)1L : DBNull.Value;
-                case "error_procedure": return Errors.Count > 0 && ProcedureName != null ? (object)ProcedureName : DBNull.Value;
             }
             TSqlVariable v;
             if (Vars.TryGetValue(key, out v)) return v.Value;
@@ -203,7 +179,7 @@ namespace COSystemLib
 
     internal static class TSqlRunner
     {
-        enum Flow { Next, Break, Continue, Return }
+        enum Flow { Next, Return }
 
         static readonly Dictionary<string, TSqlScript> ParseCache = new Dictionary<string, TSqlScript>();
 
@@ -266,7 +242,7 @@ namespace COSystemLib
                 var tab = Regex.Match(m, @"no such table: (.*)");
                 if (tab.Success) m = "Invalid object name '" + tab.Groups[1].Value + "'. (" + m + ")";
             }
-            return new TSqlException(m, e is SqliteException ? 50000 : 50000);
+            return new TSqlException(m, 50000);
         }
 
         static Flow Run(TSqlStatement s, TSqlFrame f)
@@ -294,7 +270,7 @@ namespace COSystemLib
                 string assign;
                 string sql = t.Update(update.UpdateSpecification, out assign);
                 if (assign != null) AssignFromQuery(assign, t, f);
-                session.RowCount = sql == null ? session.RowCount : Execute(sql, t, f);
+                if (sql != null) Execute(sql, t, f);
                 return Flow.Next;
             }
 
@@ -303,7 +279,7 @@ namespace COSystemLib
             {
                 if (delete.WithCtesAndXmlNamespaces != null || delete.DeleteSpecification.OutputClause != null) throw Unsupported(s);
                 var t = new TSqlTranslator(f);
-                session.RowCount = Execute(t.Delete(delete.DeleteSpecification), t, f);
+                Execute(t.Delete(delete.DeleteSpecification), t, f);
                 return Flow.Next;
             }
 
@@ -325,10 +301,8 @@ namespace COSystemLib
             {
                 string name = declareTable.Body.VariableName.Value;
                 string table = session.NewName("__tv");
-                long seed;
                 var t = new TSqlTranslator(f);
-                Execute(t.TableDefinition(table, declareTable.Body.Definition, true, out seed), t, f);
-                if (seed != 1) session.NonQuery("INSERT INTO temp.sqlite_sequence(name, seq) VALUES (" + TSqlTranslator.Lit(table) + ", " + (seed - 1) + ")");
+                Execute(t.TableDefinition(table, declareTable.Body.Definition, true), t, f);
                 f.AddTableVariable(name, table);
                 return Flow.Next;
             }
@@ -336,19 +310,11 @@ namespace COSystemLib
             var set = s as SetVariableStatement;
             if (set != null)
             {
-                if (set.Expression == null || set.Identifier != null || set.FunctionCallExists) throw Unsupported(s);
+                if (set.Expression == null || set.Identifier != null || set.FunctionCallExists || set.AssignmentKind != AssignmentKind.Equals) throw Unsupported(s);
                 string name = set.Variable.Name;
                 f.CheckVariable(name);
                 object value = Eval(set.Expression, f);
-                if (set.AssignmentKind != AssignmentKind.Equals)
-                {
-                    var t = new TSqlTranslator(f);
-                    string op = set.AssignmentKind == AssignmentKind.AddEquals ? "tsql_add(@x, @y)" : set.AssignmentKind == AssignmentKind.SubtractEquals ? "(@x - @y)"
-                        : set.AssignmentKind == AssignmentKind.MultiplyEquals ? "(@x * @y)" : "(@x / @y)";
-                    value = Value(session.Scalar("SELECT " + op.Replace("@x", "@a0").Replace("@y", "@a1"), Bind(f.Vars[name].Value), Bind(value)));
-                }
                 f.Set(name, value);
-                session.RowCount = 1;
                 return Flow.Next;
             }
 
@@ -367,13 +333,10 @@ namespace COSystemLib
                 {
                     if (++guard > 10000000) throw new TSqlException("WHILE loop runs away.");
                     var flow = wh.Statement != null ? Run(wh.Statement, f) : Flow.Next;
-                    if (flow == Flow.Break) break;
                     if (flow == Flow.Return) return flow;
                 }
                 return Flow.Next;
             }
-            if (s is BreakStatement) return Flow.Break;
-            if (s is ContinueStatement) return Flow.Continue;
 
             var block = s as BeginEndBlockStatement;
             if (block != null) return Run(block.StatementList.Statements, f);
@@ -408,22 +371,8 @@ namespace COSystemLib
             if (rollback != null)
             {
                 if (session.TranCount == 0) throw new TSqlException("The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.", 3903);
-                string point = rollback.Name != null && rollback.Name.Identifier != null ? rollback.Name.Identifier.Value : null;
-                if (point != null && session.Savepoints.Contains(point.ToLowerInvariant()))
-                {
-                    session.NonQuery("ROLLBACK TO " + TSqlTranslator.Q("sp_" + point));
-                    return Flow.Next;
-                }
                 session.NonQuery("ROLLBACK");
                 session.TranCount = 0;
-                return Flow.Next;
-            }
-            var save = s as SaveTransactionStatement;
-            if (save != null)
-            {
-                string point = save.Name.Identifier.Value;
-                session.NonQuery("SAVEPOINT " + TSqlTranslator.Q("sp_" + point));
-                session.Savepoints.Add(point.ToLowerInvariant());
                 return Flow.Next;
             }
 
@@ -432,20 +381,9 @@ namespace COSystemLib
             {
                 object msg = Eval(raise.FirstParameter, f);
                 long severity = Convert.ToInt64(TSqlValue.Convert(Eval(raise.SecondParameter, f), new TSqlType { Name = "int" }, -1));
-                var args = raise.OptionalParameters.Select(p => Eval(p, f)).ToList();
-                string text = msg is long ? "Error " + msg : Format(TSqlValue.ToText(msg) ?? "", args);
+                string text = msg is long ? "Error " + msg : TSqlValue.ToText(msg) ?? "";
                 if (severity <= 10) return Flow.Next;
                 throw new TSqlException(text, msg is long ? (int)(long)msg : 50000);
-            }
-            var th = s as ThrowStatement;
-            if (th != null)
-            {
-                if (th.Message == null)
-                {
-                    if (f.Errors.Count == 0) throw new TSqlException("THROW without parameters should be inside a CATCH block.", 10704);
-                    throw f.Errors.Peek();
-                }
-                throw new TSqlException(TSqlValue.ToText(Eval(th.Message, f)), (int)Convert.ToInt64(Eval(th.ErrorNumber, f)));
             }
 
             var ret = s as ReturnStatement;
@@ -462,92 +400,21 @@ namespace COSystemLib
             if (createTable != null)
             {
                 string name = createTable.SchemaObjectName.BaseIdentifier.Value;
-                bool temp = name.StartsWith("#");
-                if (TSqlSession.OwnTableNames.Any(n => n.Equals(name, StringComparison.OrdinalIgnoreCase))
-                    && Convert.ToInt64(session.Scalar("SELECT count(*) FROM " + TSqlTranslator.Q(name))) == 0)
-                    session.NonQuery("DROP TABLE " + TSqlTranslator.Q(name));
+                if (name.StartsWith("#")) throw Unsupported(s);
                 var t = new TSqlTranslator(f);
-                long seed;
-                Execute(t.TableDefinition(name, createTable.Definition, temp, out seed), t, f);
-                if (seed != 1) session.NonQuery("INSERT INTO " + (temp ? "temp." : "") + "sqlite_sequence(name, seq) VALUES (" + TSqlTranslator.Lit(name) + ", " + (seed - 1) + ")");
+                Execute(t.TableDefinition(name, createTable.Definition, false), t, f);
                 session.Forget();
                 return Flow.Next;
             }
 
-            var proc = s as ProcedureStatementBody;
-            if (proc != null && (s is CreateProcedureStatement || s is AlterProcedureStatement || s is CreateOrAlterProcedureStatement))
+            var proc = s as CreateProcedureStatement;
+            if (proc != null)
             {
                 string name = proc.ProcedureReference.Name.BaseIdentifier.Value;
                 string body = TSqlTranslator.Text(s);
                 session.Scalar("INSERT OR REPLACE INTO __Procedure (Name, Body) VALUES (@a0, @a1)", name, body);
                 return Flow.Next;
             }
-
-            var dropProc = s as DropProcedureStatement;
-            if (dropProc != null)
-            {
-                foreach (var o in dropProc.Objects)
-                    session.Scalar("DELETE FROM __Procedure WHERE Name = @a0", o.BaseIdentifier.Value);
-                return Flow.Next;
-            }
-
-            var dropTable = s as DropTableStatement;
-            if (dropTable != null)
-            {
-                foreach (var o in dropTable.Objects)
-                    session.NonQuery("DROP TABLE " + (dropTable.IsIfExists ? "IF EXISTS " : "") + TSqlTranslator.Q(o.BaseIdentifier.Value));
-                session.Forget();
-                return Flow.Next;
-            }
-
-            var view = s as CreateViewStatement;
-            if (view != null)
-            {
-                var t = new TSqlTranslator(f);
-                Execute("CREATE VIEW " + TSqlTranslator.Q(view.SchemaObjectName.BaseIdentifier.Value) + " AS " + t.Query(view.SelectStatement.QueryExpression, true), t, f);
-                return Flow.Next;
-            }
-
-            var index = s as CreateIndexStatement;
-            if (index != null)
-            {
-                string table = index.OnName.BaseIdentifier.Value;
-                session.NonQuery("CREATE " + (index.Unique ? "UNIQUE " : "") + "INDEX IF NOT EXISTS " + TSqlTranslator.Q(table + "_" + index.Name.Value) + " ON " + TSqlTranslator.Q(table)
-                    + " (" + string.Join(", ", index.Columns.Select(c => TSqlTranslator.Q(c.Column.MultiPartIdentifier.Identifiers.Last().Value) + (c.SortOrder == SortOrder.Descending ? " DESC" : ""))) + ")");
-                return Flow.Next;
-            }
-
-            var alter = s as AlterTableAddTableElementStatement;
-            if (alter != null)
-            {
-                string table = alter.SchemaObjectName.BaseIdentifier.Value;
-                var t = new TSqlTranslator(f);
-                foreach (var c in alter.Definition.ColumnDefinitions)
-                {
-                    var def = new TableDefinition();
-                    def.ColumnDefinitions.Add(c);
-                    long seed;
-                    string sql = t.TableDefinition("x", def, false, out seed);
-                    sql = sql.Substring(sql.IndexOf('(') + 1);
-                    Execute("ALTER TABLE " + TSqlTranslator.Q(table) + " ADD COLUMN " + sql.Substring(0, sql.Length - 1), t, f);
-                }
-                session.Forget();
-                return Flow.Next;
-            }
-
-            var truncate = s as TruncateTableStatement;
-            if (truncate != null)
-            {
-                string table = truncate.TableName.BaseIdentifier.Value;
-                session.NonQuery("DELETE FROM " + TSqlTranslator.Q(table));
-                session.Scalar("DELETE FROM sqlite_sequence WHERE name = @a0", table);
-                return Flow.Next;
-            }
-
-            if (s is PrintStatement || s is PredicateSetStatement || s is SetIdentityInsertStatement || s is SetTransactionIsolationLevelStatement
-                || s is UseStatement || s is SetRowCountStatement || s is SetCommandStatement || s is GeneralSetCommand || s is SetErrorLevelStatement
-                || s is SetStatisticsStatement || s is SetOffsetsStatement)
-                return Flow.Next;
 
             throw Unsupported(s);
         }
@@ -558,16 +425,6 @@ namespace COSystemLib
             string text = TSqlTranslator.Text(f);
             if (text.Length > 200) text = text.Substring(0, 200) + "...";
             return new TSqlException("The SQL Server stand-in does not support " + f.GetType().Name + ": " + text);
-        }
-
-        static string Format(string msg, List<object> args)
-        {
-            int k = 0;
-            return Regex.Replace(msg, @"%[-+ 0#]*\d*(\.\d+)?(I64|h|l)?[sdiuxXo]|%%", m =>
-            {
-                if (m.Value == "%%") return "%";
-                return k < args.Count ? TSqlValue.ToText(args[k++]) ?? "(null)" : "(null)";
-            });
         }
 
         // ---------------------------------------------------------------- running SQL
@@ -665,22 +522,17 @@ namespace COSystemLib
 
         static void AssignFromQuery(string sql, TSqlTranslator t, TSqlFrame f)
         {
-            long rows = 0;
             using (var cmd = Command(sql, t, f))
             {
                 try
                 {
                     using (var r = cmd.ExecuteReader())
                         while (r.Read())
-                        {
-                            rows++;
                             for (int k = 0; k < t.Assigned.Count; k++) f.Set(t.Assigned[k], RawValue(r, k));
-                        }
                 }
                 catch (SqliteException x) { CheckPending(); throw Wrap(x); }
                 CheckPending();
             }
-            f.Session.RowCount = rows;
         }
 
         static object RawValue(SqliteDataReader r, int k)
@@ -692,19 +544,9 @@ namespace COSystemLib
 
         static void Select(SelectStatement s, TSqlFrame f)
         {
+            if (s.WithCtesAndXmlNamespaces != null || s.Into != null) throw Unsupported(s);
             var t = new TSqlTranslator(f);
             string sql = t.Query(s.QueryExpression, true);
-            if (s.WithCtesAndXmlNamespaces != null)
-                sql = "WITH " + string.Join(", ", s.WithCtesAndXmlNamespaces.CommonTableExpressions.Select(c =>
-                    TSqlTranslator.Q(c.ExpressionName.Value) + (c.Columns.Count > 0 ? "(" + string.Join(", ", c.Columns.Select(x => TSqlTranslator.Q(x.Value))) + ")" : "")
-                    + " AS (" + t.Query(c.QueryExpression, false) + ")")) + " " + sql;
-            if (s.Into != null)
-            {
-                string name = s.Into.BaseIdentifier.Value;
-                f.Session.RowCount = Execute("CREATE " + (name.StartsWith("#") ? "TEMP " : "") + "TABLE " + TSqlTranslator.Q(name) + " AS " + sql, t, f);
-                f.Session.Forget();
-                return;
-            }
             if (t.Assigned.Count > 0) { AssignFromQuery(sql, t, f); return; }
             using (var cmd = Command(sql, t, f))
             {
@@ -716,7 +558,6 @@ namespace COSystemLib
                 catch (SqliteException x) { CheckPending(); throw Wrap(x); }
                 CheckPending();
                 f.Session.Results.Add(table);
-                f.Session.RowCount = table.Rows.Count;
             }
         }
 
@@ -724,38 +565,9 @@ namespace COSystemLib
         {
             var spec = s.InsertSpecification;
             if (s.WithCtesAndXmlNamespaces != null || spec.OutputClause != null || spec.OutputIntoClause != null) throw Unsupported(s);
-            var exec = spec.InsertSource as ExecuteInsertSource;
-            if (exec != null)
-            {
-                // INSERT ... EXEC: the first result set of the call goes into the table.
-                int before = f.Session.Results.Count;
-                Exec(exec.Execute, f);
-                var rows = f.Session.Results.Skip(before).FirstOrDefault();
-                f.Session.Results.RemoveRange(before, f.Session.Results.Count - before);
-                if (rows != null)
-                    foreach (DataRow row in rows.Rows)
-                    {
-                        var one = new ValuesInsertSource();
-                        var rv = new RowValue();
-                        for (int c = 0; c < rows.Columns.Count; c++)
-                        {
-                            string name = "@__insert_exec_" + c;
-                            f.Vars[name] = new TSqlVariable { Type = new TSqlType(), Value = Bind(row[c]) };
-                            rv.ColumnValues.Add(new VariableReference { Name = name });
-                        }
-                        one.RowValues.Add(rv);
-                        var copy = new InsertSpecification { Target = spec.Target, InsertSource = one };
-                        foreach (var c in spec.Columns) copy.Columns.Add(c);
-                        var t1 = new TSqlTranslator(f);
-                        Execute(t1.Insert(copy), t1, f);
-                    }
-                f.Session.RowCount = rows != null ? rows.Rows.Count : 0;
-                return;
-            }
             var t = new TSqlTranslator(f);
             string sql = t.Insert(spec);
             long n = Execute(sql, t, f);
-            f.Session.RowCount = n;
             if (n > 0)
             {
                 string plain;
@@ -780,11 +592,11 @@ namespace COSystemLib
             {
                 var sb = new StringBuilder();
                 foreach (var part in strings.Strings) sb.Append(TSqlValue.ToText(Eval(part, f)));
-                Dynamic(sb.ToString(), null, new List<TSqlArgument>(), f);
+                Dynamic(sb.ToString(), f);
                 return;
             }
             var pr = spec.ExecutableEntity as ExecutableProcedureReference;
-            if (pr == null || pr.ProcedureReference.ProcedureReference == null) throw Unsupported(spec);
+            if (pr == null || pr.ProcedureReference.ProcedureReference == null || spec.Variable != null) throw Unsupported(spec);
             string name = pr.ProcedureReference.ProcedureReference.Name.BaseIdentifier.Value;
             var args = new List<TSqlArgument>();
             foreach (var p in pr.Parameters)
@@ -801,32 +613,13 @@ namespace COSystemLib
                 if (p.IsOutput && target != null) a.Output = v => f.Set(target.Name, v);
                 args.Add(a);
             }
-            object ret;
-            if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-            {
-                if (args.Count == 0) throw new TSqlException("Procedure expects parameter '@statement', which was not supplied.", 201);
-                string defs = args.Count > 1 ? TSqlValue.ToText(args[1].Value) : null;
-                Dynamic(TSqlValue.ToText(args[0].Value) ?? "", defs, args.Skip(2).ToList(), f);
-                ret = 0L;
-            }
-            else ret = Call(name, args, f.Session);
-            if (spec.Variable != null) f.Set(spec.Variable.Name, ret);
+            Call(name, args, f.Session);
         }
 
-        /// <summary>EXEC(@sql) and sp_executesql: the text runs as a batch of its own (own variables, same session).</summary>
-        static void Dynamic(string text, string definitions, List<TSqlArgument> args, TSqlFrame f)
+        /// <summary>EXEC(@sql): the text runs as a batch of its own (own variables, same session).</summary>
+        static void Dynamic(string text, TSqlFrame f)
         {
-            var frame = new TSqlFrame(f.Session);
-            var outputs = new List<KeyValuePair<string, TSqlArgument>>();
-            if (!string.IsNullOrWhiteSpace(definitions))
-            {
-                var script = Parse("CREATE PROCEDURE __dyn " + definitions + " AS RETURN");
-                var body = (ProcedureStatementBody)script.Batches[0].Statements[0];
-                Bind(body, args, frame, outputs, "sp_executesql");
-            }
-            try { RunScript(f.Session, text, x => { foreach (var kv in frame.Vars) x.Vars[kv.Key] = kv.Value; }); }
-            finally { frame.DropTables(); }
-            foreach (var o in outputs) if (o.Value.Output != null) o.Value.Output(frame.Vars[o.Key].Value);
+            RunScript(f.Session, text, x => { });
         }
 
         static readonly Dictionary<string, ProcedureStatementBody> ProcCache = new Dictionary<string, ProcedureStatementBody>();
@@ -845,7 +638,7 @@ namespace COSystemLib
                 lock (ProcCache) ProcCache[(string)text] = body;
             }
             if (session.Depth >= 32) throw new TSqlException("Maximum stored procedure nesting level exceeded (limit 32).", 217);
-            var frame = new TSqlFrame(session) { ProcedureName = name };
+            var frame = new TSqlFrame(session);
             var outputs = new List<KeyValuePair<string, TSqlArgument>>();
             Bind(body, args, frame, outputs, name);
             session.Depth++;

@@ -101,9 +101,8 @@ namespace COSystemLib
                 switch (qj.QualifiedJoinType)
                 {
                     case QualifiedJoinType.LeftOuter: kind = " LEFT JOIN "; break;
-                    case QualifiedJoinType.RightOuter: kind = " RIGHT JOIN "; break;
-                    case QualifiedJoinType.FullOuter: kind = " FULL JOIN "; break;
-                    default: kind = " JOIN "; break;
+                    case QualifiedJoinType.Inner: kind = " JOIN "; break;
+                    default: throw Unsupported(qj);
                 }
                 string left = Table(qj.FirstTableReference, sources);
                 string right = Table(qj.SecondTableReference, sources);
@@ -113,8 +112,6 @@ namespace COSystemLib
             if (uj != null)
             {
                 string left = Table(uj.FirstTableReference, sources);
-                if (uj.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin)
-                    return left + " CROSS JOIN " + Table(uj.SecondTableReference, sources);
                 // APPLY of (SELECT name = expr, ...) without FROM: one row per left row, its columns are expressions
                 // over the left side; they are put in place of the references to them.
                 var dt = uj.SecondTableReference as QueryDerivedTable;
@@ -139,19 +136,9 @@ namespace COSystemLib
                 string alias = qd.Alias != null ? qd.Alias.Value : "__d" + unnamed++;
                 sources.Add(new Source { Alias = alias });
                 string q = Query(qd.QueryExpression, false);
-                if (qd.Columns != null && qd.Columns.Count > 0)
-                    return "(WITH [__d](" + string.Join(", ", qd.Columns.Select(c => Q(c.Value))) + ") AS (" + q + ") SELECT * FROM [__d]) AS " + Q(alias);
+                if (qd.Columns != null && qd.Columns.Count > 0) throw Unsupported(qd);
                 return "(" + q + ") AS " + Q(alias);
             }
-            var inl = t as InlineDerivedTable;
-            if (inl != null)
-            {
-                sources.Add(new Source { Alias = inl.Alias.Value });
-                string rows = string.Join(", ", inl.RowValues.Select(r => "(" + string.Join(", ", r.ColumnValues.Select(Scalar)) + ")"));
-                return "(WITH [__d](" + string.Join(", ", inl.Columns.Select(c => Q(c.Value))) + ") AS (VALUES " + rows + ") SELECT * FROM [__d]) AS " + Q(inl.Alias.Value);
-            }
-            var jp = t as JoinParenthesisTableReference;
-            if (jp != null) return Table(jp.Join, sources);
             var vm = t as VariableMethodCallTableReference;
             if (vm != null)
             {
@@ -190,25 +177,7 @@ namespace COSystemLib
         {
             var spec = q as QuerySpecification;
             if (spec != null) return Spec(spec, top, null);
-            var bin = q as BinaryQueryExpression;
-            if (bin != null)
-            {
-                string op = bin.BinaryQueryExpressionType == BinaryQueryExpressionType.Union ? (bin.All ? " UNION ALL " : " UNION ")
-                    : bin.BinaryQueryExpressionType == BinaryQueryExpressionType.Except ? " EXCEPT " : " INTERSECT ";
-                string sql = Part(bin.FirstQueryExpression, top) + op + Part(bin.SecondQueryExpression, false);
-                return sql + OrderBy(bin.OrderByClause) + Offset(bin.OffsetClause, null);
-            }
-            var par = q as QueryParenthesisExpression;
-            if (par != null)
-                return "SELECT * FROM (" + Query(par.QueryExpression, top) + ")" + OrderBy(par.OrderByClause) + Offset(par.OffsetClause, null);
             throw Unsupported(q);
-        }
-
-        string Part(QueryExpression q, bool top)
-        {
-            var spec = q as QuerySpecification;
-            if (spec != null && spec.TopRowFilter == null && spec.OrderByClause == null && spec.OffsetClause == null) return Spec(spec, top, null);
-            return "SELECT * FROM (" + Query(q, top) + ")";
         }
 
         string Spec(QuerySpecification s, bool top, string selectList)
@@ -280,7 +249,7 @@ namespace COSystemLib
                 if (sv != null && top)
                 {
                     string value = Scalar(sv.Expression);
-                    if (sv.AssignmentKind != AssignmentKind.Equals) value = Compound(sv.AssignmentKind, Param(sv.Variable.Name.ToLowerInvariant()), value);
+                    if (sv.AssignmentKind != AssignmentKind.Equals) throw Unsupported(sv);
                     frame.CheckVariable(sv.Variable.Name);
                     Assigned.Add(sv.Variable.Name);
                     parts.Add(value + " AS [__v" + Assigned.Count + "]");
@@ -289,18 +258,6 @@ namespace COSystemLib
                 throw Unsupported(e);
             }
             return string.Join(", ", parts);
-        }
-
-        static string Compound(AssignmentKind kind, string left, string right)
-        {
-            switch (kind)
-            {
-                case AssignmentKind.AddEquals: return "tsql_add(" + left + ", " + right + ")";
-                case AssignmentKind.SubtractEquals: return "(" + left + " - " + right + ")";
-                case AssignmentKind.MultiplyEquals: return "(" + left + " * " + right + ")";
-                case AssignmentKind.DivideEquals: return "(" + left + " / " + right + ")";
-                default: return right;
-            }
         }
 
         string OrderBy(OrderByClause o)
@@ -312,7 +269,7 @@ namespace COSystemLib
 
         string Offset(OffsetClause o, TopRowFilter top)
         {
-            if (o != null) return " LIMIT " + Scalar(o.FetchExpression) + " OFFSET " + Scalar(o.OffsetExpression);
+            if (o != null) throw Unsupported(o);
             if (top != null)
             {
                 if (top.Percent || top.WithTies) throw Unsupported(top);
@@ -321,19 +278,11 @@ namespace COSystemLib
             return "";
         }
 
-        /// <summary>A subquery with FOR XML (AUTO, RAW or PATH): the concatenated XML text.</summary>
+        /// <summary>A subquery with FOR XML AUTO: the concatenated XML text.</summary>
         string ForXml(QuerySpecification s, XmlForClause x)
         {
-            string mode = "auto", row = null;
-            bool typed = false;
             foreach (var o in x.Options)
-            {
-                if (o.OptionKind == XmlForClauseOptions.Auto) mode = "auto";
-                else if (o.OptionKind == XmlForClauseOptions.Raw) { mode = "raw"; row = o.Value != null ? o.Value.Value : "row"; }
-                else if (o.OptionKind == XmlForClauseOptions.Path) { mode = "path"; row = o.Value != null ? o.Value.Value : "row"; }
-                else if (o.OptionKind == XmlForClauseOptions.Type) typed = true;
-                else if (o.OptionKind != XmlForClauseOptions.ElementsXsiNil) { }
-            }
+                if (o.OptionKind != XmlForClauseOptions.Auto) throw Unsupported(x);
             applies.Add(new Dictionary<string, List<KeyValuePair<string, string>>>(StringComparer.OrdinalIgnoreCase));
             var sources = new List<Source>();
             string piece;
@@ -341,7 +290,6 @@ namespace COSystemLib
             {
                 From(s.FromClause, sources);
                 var attrs = new List<string>();
-                var content = new List<string>();
                 string element = null;
                 foreach (var e in s.SelectElements)
                 {
@@ -349,22 +297,11 @@ namespace COSystemLib
                     if (sc == null) throw Unsupported(e);
                     string name = sc.ColumnName != null ? sc.ColumnName.Value : ColumnNameOf(sc.Expression);
                     string v = Scalar(sc.Expression);
-                    if (mode == "path")
-                    {
-                        if (name != null && name.StartsWith("@")) attrs.Add("tsql_xattr(" + Lit(name.Substring(1)) + ", " + v + ")");
-                        else if (name == null || name == "text()" || name == "data()" || name == "*") content.Add("tsql_xelem('', " + v + ")");
-                        else content.Add("tsql_xelem(" + Lit(name) + ", " + v + ")");
-                    }
-                    else
-                    {
-                        if (mode == "auto" && element == null) element = AutoElement(sc.Expression, sources);
-                        attrs.Add("tsql_xattr(" + Lit(name ?? "Column" + (attrs.Count + 1)) + ", " + v + ")");
-                    }
+                    if (element == null) element = AutoElement(sc.Expression, sources);
+                    attrs.Add("tsql_xattr(" + Lit(name ?? "Column" + (attrs.Count + 1)) + ", " + v + ")");
                 }
-                if (mode == "auto") row = element ?? (sources.Count > 0 ? sources[0].Alias : "row");
-                if (string.IsNullOrEmpty(row)) piece = content.Count == 0 ? "''" : string.Join(" || ", content);
-                else if (content.Count == 0) piece = "'<" + row + "' || " + (attrs.Count == 0 ? "''" : string.Join(" || ", attrs)) + " || '/>'";
-                else piece = "'<" + row + "' || " + (attrs.Count == 0 ? "''" : string.Join(" || ", attrs)) + " || '>' || " + string.Join(" || ", content) + " || '</" + row + ">'";
+                string row = element ?? (sources.Count > 0 ? sources[0].Alias : "row");
+                piece = "'<" + row + "' || " + (attrs.Count == 0 ? "''" : string.Join(" || ", attrs)) + " || '/>'";
             }
             finally { applies.RemoveAt(applies.Count - 1); }
             string inner = Spec(s, false, piece + " AS [__x]");
@@ -431,9 +368,6 @@ namespace COSystemLib
                     + (like.EscapeExpression != null ? " ESCAPE " + Scalar(like.EscapeExpression) : "");
             var ex = b as ExistsPredicate;
             if (ex != null) return "EXISTS (" + Query(ex.Subquery.QueryExpression, false) + ")";
-            var sub = b as SubqueryComparisonPredicate;
-            if (sub != null && sub.ComparisonType == BooleanComparisonType.Equals && sub.SubqueryComparisonPredicateType != SubqueryComparisonPredicateType.All)
-                return Scalar(sub.Expression) + " IN (" + Query(sub.Subquery.QueryExpression, false) + ")";
             throw Unsupported(b);
         }
 
@@ -451,10 +385,10 @@ namespace COSystemLib
             if (f != null)
                 switch (f.FunctionName.Value.ToLowerInvariant())
                 {
-                    case "count": case "datediff": case "year": case "month": case "day": case "datepart": case "len": case "charindex": case "isnumeric": return "int";
-                    case "row_number": case "rank": case "dense_rank": case "count_big": return "bigint";
+                    case "count": case "datediff": case "year": case "len": case "charindex": case "isnumeric": return "int";
+                    case "row_number": case "rank": case "dense_rank": return "bigint";
                     case "scope_identity": return "decimal";
-                    case "getdate": case "dateadd": return "datetime";
+                    case "getdate": return "datetime";
                 }
             var g = e as GlobalVariableExpression;
             if (g != null && g.Name.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) return "decimal";
@@ -471,13 +405,6 @@ namespace COSystemLib
                 string name = sql.SqlDataTypeOption.ToString().ToLowerInvariant();
                 if (sql.Parameters.Count == 0) return name;
                 return name + "(" + string.Join(",", sql.Parameters.Select(p => p is MaxLiteral ? "max" : p.Value)) + ")";
-            }
-            var user = t as UserDataTypeReference;
-            if (user != null)
-            {
-                string name = user.Name.BaseIdentifier.Value.ToLowerInvariant();
-                if (name == "sysname") return "nvarchar(128)";
-                return name + (user.Parameters.Count == 0 ? "" : "(" + string.Join(",", user.Parameters.Select(p => p is MaxLiteral ? "max" : p.Value)) + ")");
             }
             if (t is XmlDataTypeReference) return "xml";
             return "sql_variant";
@@ -499,14 +426,10 @@ namespace COSystemLib
             if (num != null) return num.Value.StartsWith(".") ? "0" + num.Value : num.Value;
             var real = e as RealLiteral;
             if (real != null) return real.Value;
-            var money = e as MoneyLiteral;
-            if (money != null) return money.Value.TrimStart('$', '¥', '￥');
             if (e is NullLiteral) return "NULL";
-            var bin = e as BinaryLiteral;
-            if (bin != null) return "X'" + bin.Value.Substring(2) + "'";
             var un = e as UnaryExpression;
-            if (un != null)
-                return (un.UnaryExpressionType == UnaryExpressionType.Negative ? "-" : un.UnaryExpressionType == UnaryExpressionType.BitwiseNot ? "~" : "+") + Scalar(un.Expression);
+            if (un != null && un.UnaryExpressionType != UnaryExpressionType.BitwiseNot)
+                return (un.UnaryExpressionType == UnaryExpressionType.Negative ? "-" : "+") + Scalar(un.Expression);
             var be = e as BinaryExpression;
             if (be != null)
             {
@@ -519,10 +442,6 @@ namespace COSystemLib
                     case BinaryExpressionType.Subtract: return "(" + a + " - " + b + ")";
                     case BinaryExpressionType.Multiply: return "(" + a + " * " + b + ")";
                     case BinaryExpressionType.Divide: return "(" + a + " / " + b + ")";
-                    case BinaryExpressionType.Modulo: return "(" + a + " % " + b + ")";
-                    case BinaryExpressionType.BitwiseAnd: return "(" + a + " & " + b + ")";
-                    case BinaryExpressionType.BitwiseOr: return "(" + a + " | " + b + ")";
-                    case BinaryExpressionType.BitwiseXor: return "((" + a + " | " + b + ") - (" + a + " & " + b + "))";
                 }
             }
             var par = e as ParenthesisExpression;
@@ -543,28 +462,12 @@ namespace COSystemLib
             if (simple != null)
                 return "CASE " + Scalar(simple.InputExpression) + string.Concat(simple.WhenClauses.Select(w => " WHEN " + Scalar(w.WhenExpression) + " THEN " + Scalar(w.ThenExpression)))
                     + (simple.ElseExpression != null ? " ELSE " + Scalar(simple.ElseExpression) : "") + " END";
-            var co = e as CoalesceExpression;
-            if (co != null) return "coalesce(" + string.Join(", ", co.Expressions.Select(Scalar)) + ")";
             var ni = e as NullIfExpression;
             if (ni != null) return "nullif(" + Scalar(ni.FirstExpression) + ", " + Scalar(ni.SecondExpression) + ")";
-            var iif = e as IIfCall;
-            if (iif != null) return "CASE WHEN " + Bool(iif.Predicate) + " THEN " + Scalar(iif.ThenExpression) + " ELSE " + Scalar(iif.ElseExpression) + " END";
             var cast = e as CastCall;
             if (cast != null) return "tsql_convert(" + Scalar(cast.Parameter) + ", " + Lit(TypeText(cast.DataType)) + ", -1)";
             var conv = e as ConvertCall;
             if (conv != null) return "tsql_convert(" + Scalar(conv.Parameter) + ", " + Lit(TypeText(conv.DataType)) + ", " + (conv.Style != null ? Scalar(conv.Style) : "-1") + ")";
-            var tcast = e as TryCastCall;
-            if (tcast != null) return "tsql_convert(" + Scalar(tcast.Parameter) + ", " + Lit(TypeText(tcast.DataType)) + ", -1)";
-            var left = e as LeftFunctionCall;
-            if (left != null) return "tsql_left(" + string.Join(", ", left.Parameters.Select(Scalar)) + ")";
-            var right = e as RightFunctionCall;
-            if (right != null) return "tsql_right(" + string.Join(", ", right.Parameters.Select(Scalar)) + ")";
-            var pl = e as ParameterlessCall;
-            if (pl != null)
-            {
-                if (pl.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp) return "tsql_getdate()";
-                return "''";
-            }
             var f = e as FunctionCall;
             if (f != null) return Function(f);
             throw Unsupported(e);
@@ -572,7 +475,7 @@ namespace COSystemLib
 
         static bool IsNumberLiteral(ScalarExpression e)
         {
-            return e is IntegerLiteral || e is NumericLiteral || e is RealLiteral || e is MoneyLiteral;
+            return e is IntegerLiteral || e is NumericLiteral || e is RealLiteral;
         }
 
         string Column(ColumnReferenceExpression c)
@@ -597,7 +500,7 @@ namespace COSystemLib
             var args = f.Parameters;
             Func<int, string> A = k => Scalar(args[k]);
             string all = null;
-            if (!(name == "datediff" || name == "dateadd" || name == "datepart" || name == "datename" || name == "object_id")) all = string.Join(", ", args.Select(Scalar));
+            if (name != "datediff") all = string.Join(", ", args.Select(Scalar));
 
             // xml.value('path', 'type') of an xml variable or expression, or of T.c of @x.nodes(...) T(c)
             var target = f.CallTarget as ExpressionCallTarget;
@@ -607,7 +510,6 @@ namespace COSystemLib
                 var path = args.Count == 2 ? args[0] as StringLiteral : null;
                 var type = args.Count == 2 ? args[1] as StringLiteral : null;
                 if (name != "value" || path == null || type == null) throw Unsupported(f);
-                TSqlXml.CheckSingleton(path.Value);
                 bool node = false;
                 string xml;
                 if (target != null) xml = Scalar(target.Expression);
@@ -625,58 +527,29 @@ namespace COSystemLib
             {
                 var o = f.OverClause;
                 string over = " OVER (";
-                if (o.Partitions != null && o.Partitions.Count > 0) over += "PARTITION BY " + string.Join(", ", o.Partitions.Select(Scalar));
+                if (o.Partitions != null && o.Partitions.Count > 0) throw Unsupported(o);
                 if (o.OrderByClause != null) over += OrderBy(o.OrderByClause);
                 over += ")";
                 return name + "(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + all + ")" + over;
             }
             switch (name)
             {
-                case "getdate": case "sysdatetime": case "current_timestamp": return "tsql_getdate()";
-                case "getutcdate": case "sysutcdatetime": return "tsql_getutcdate()";
+                case "getdate": return "tsql_getdate()";
                 case "isnull": return "ifnull(" + all + ")";
                 case "scope_identity": return Param("scope_identity");
-                case "ident_current": return "(SELECT seq FROM sqlite_sequence WHERE name = " + A(0) + ")";
-                case "error_message": case "error_number": case "error_severity": case "error_state": case "error_line": case "error_procedure":
-                    return Param(name);
-                case "xact_state": return "(CASE WHEN " + Param("@@trancount") + " > 0 THEN 1 ELSE 0 END)";
+                case "error_message": return Param(name);
                 case "len": return "tsql_len(" + all + ")";
-                case "datalength": return "length(CAST(" + A(0) + " AS BLOB))";
                 case "charindex": return "tsql_charindex(" + all + ")";
                 case "substring": return "tsql_substring(" + all + ")";
-                case "left": return "tsql_left(" + all + ")";
-                case "right": return "tsql_right(" + all + ")";
                 case "stuff": return "tsql_stuff(" + all + ")";
                 case "replace": return "tsql_replace(" + all + ")";
-                case "replicate": return "tsql_replicate(" + all + ")";
-                case "space": return "tsql_replicate(' ', " + A(0) + ")";
-                case "reverse": return "tsql_reverse(" + all + ")";
-                case "round": return "tsql_round(" + all + ")";
-                case "newid": return "tsql_newid()";
-                case "concat": return "tsql_concat(" + all + ")";
-                case "str": return "tsql_str(" + all + ")";
                 case "isnumeric": return "tsql_isnumeric(" + all + ")";
-                case "isdate": return "tsql_isdate(" + all + ")";
-                case "ltrim": case "rtrim": case "upper": case "lower": case "abs": case "coalesce": case "nullif":
+                case "ltrim": case "rtrim": case "nullif":
                     return name + "(" + all + ")";
-                case "trim": return "trim(" + all + ")";
-                case "ceiling": return "(CASE WHEN " + A(0) + " = CAST(" + A(0) + " AS INTEGER) THEN CAST(" + A(0) + " AS INTEGER) WHEN " + A(0) + " > 0 THEN CAST(" + A(0) + " AS INTEGER) + 1 ELSE CAST(" + A(0) + " AS INTEGER) END)";
-                case "floor": return "(CASE WHEN " + A(0) + " >= 0 OR " + A(0) + " = CAST(" + A(0) + " AS INTEGER) THEN CAST(" + A(0) + " AS INTEGER) ELSE CAST(" + A(0) + " AS INTEGER) - 1 END)";
-                case "sign": return "sign(" + all + ")";
-                case "year": case "month": case "day": return "tsql_datepart('" + name + "', " + A(0) + ")";
-                case "datepart": return "tsql_datepart(" + Lit(DatePart(args[0])) + ", " + A(1) + ")";
+                case "year": return "tsql_datepart('" + name + "', " + A(0) + ")";
                 case "datediff": return "tsql_datediff(" + Lit(DatePart(args[0])) + ", " + A(1) + ", " + A(2) + ")";
-                case "dateadd": return "tsql_dateadd(" + Lit(DatePart(args[0])) + ", " + A(1) + ", " + A(2) + ")";
-                case "count": case "count_big": case "sum": case "max": case "min": case "avg":
-                    return (name == "count_big" ? "count" : name) + "(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + all + ")";
-                case "object_id":
-                    {
-                        var s = args.Count > 0 ? args[0] as StringLiteral : null;
-                        if (s == null) throw Unsupported(f);
-                        return frame.Session.ObjectExists(s.Value) ? "1" : "NULL";
-                    }
-                case "db_name": return "'main'";
-                case "user_name": case "suser_sname": case "host_name": case "app_name": return "''";
+                case "count": case "sum": case "max":
+                    return name + "(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + all + ")";
             }
             throw new TSqlException("'" + f.FunctionName.Value + "' is not a recognized built-in function name.", 195);
         }
@@ -788,39 +661,37 @@ namespace COSystemLib
                         string cn = a.Column.MultiPartIdentifier.Identifiers.Last().Value;
                         var tc = FindColumn(tableCols, cn);
                         if (tc == null) throw new TSqlException("Invalid column name '" + cn + "'.", 207);
-                        if (a.AssignmentKind != AssignmentKind.Equals) value = Compound(a.AssignmentKind, Q(tc.Name), value);
+                        if (a.AssignmentKind != AssignmentKind.Equals) throw Unsupported(clause);
                         setCols.Add(Q(tc.Name));
                         setValues.Add(Write(value, tc));
-                        if (a.Variable != null) { frame.CheckVariable(a.Variable.Name); Assigned.Add(a.Variable.Name); assigns.Add(Write(value, tc)); }
+                        if (a.Variable != null) throw Unsupported(clause);
                     }
                     else
                     {
                         frame.CheckVariable(a.Variable.Name);
-                        if (a.AssignmentKind != AssignmentKind.Equals) value = Compound(a.AssignmentKind, Param(a.Variable.Name.ToLowerInvariant()), value);
+                        if (a.AssignmentKind != AssignmentKind.Equals) throw Unsupported(clause);
                         Assigned.Add(a.Variable.Name);
                         assigns.Add(value);
                     }
                 }
-                string limit = s.TopRowFilter != null ? Offset(null, s.TopRowFilter) : "";
+                if (s.TopRowFilter != null) throw Unsupported(s.TopRowFilter);
                 assignSql = null;
                 if (s.FromClause == null)
                 {
                     if (assigns.Count > 0)
-                        assignSql = "SELECT " + string.Join(", ", assigns) + " FROM " + table + (where != null ? " WHERE " + where : "") + limit;
-                    string w = where;
-                    if (limit.Length > 0) w = "rowid IN (SELECT rowid FROM " + table + (where != null ? " WHERE " + where : "") + limit + ")";
+                        assignSql = "SELECT " + string.Join(", ", assigns) + " FROM " + table + (where != null ? " WHERE " + where : "");
                     if (setCols.Count == 0) return null;
-                    return "UPDATE " + table + " SET " + string.Join(", ", setCols.Select((c, k) => c + " = " + setValues[k])) + (w != null ? " WHERE " + w : "");
+                    return "UPDATE " + table + " SET " + string.Join(", ", setCols.Select((c, k) => c + " = " + setValues[k])) + (where != null ? " WHERE " + where : "");
                 }
                 string fw = from + (where != null ? " WHERE (" + where + ")" : "");
-                if (assigns.Count > 0) assignSql = "SELECT " + string.Join(", ", assigns) + fw + limit;
+                if (assigns.Count > 0) assignSql = "SELECT " + string.Join(", ", assigns) + fw;
                 if (setCols.Count == 0) return null;
                 string lhs = setCols.Count == 1 ? setCols[0] : "(" + string.Join(", ", setCols) + ")";
                 if (src != null)
                 {
                     string key = Q(src.Alias) + ".rowid";
                     return "UPDATE " + table + " AS [__u] SET " + lhs + " = (SELECT " + string.Join(", ", setValues) + fw
-                        + (where != null ? " AND " : " WHERE ") + key + " = [__u].rowid LIMIT 1) WHERE [__u].rowid IN (SELECT " + key + fw + limit + ")";
+                        + (where != null ? " AND " : " WHERE ") + key + " = [__u].rowid LIMIT 1) WHERE [__u].rowid IN (SELECT " + key + fw + ")";
                 }
                 return "UPDATE " + table + " SET " + lhs + " = (SELECT " + string.Join(", ", setValues) + fw + " LIMIT 1) WHERE EXISTS (SELECT 1" + fw + ")";
             }
@@ -831,32 +702,15 @@ namespace COSystemLib
         {
             string plain; SchemaObjectName name;
             string table = TargetTable(s.Target, out plain, out name);
-            applies.Add(new Dictionary<string, List<KeyValuePair<string, string>>>(StringComparer.OrdinalIgnoreCase));
-            try
-            {
-                var sources = new List<Source>();
-                string from = From(s.FromClause, sources);
-                string where = s.WhereClause != null ? Bool(s.WhereClause.SearchCondition) : null;
-                string limit = s.TopRowFilter != null ? Offset(null, s.TopRowFilter) : "";
-                if (s.FromClause == null)
-                {
-                    if (limit.Length > 0) return "DELETE FROM " + table + " WHERE rowid IN (SELECT rowid FROM " + table + (where != null ? " WHERE " + where : "") + limit + ")";
-                    return "DELETE FROM " + table + (where != null ? " WHERE " + where : "");
-                }
-                Source src = FindTarget(sources, name, ref plain, ref table);
-                string fw = from + (where != null ? " WHERE (" + where + ")" : "");
-                if (src != null) return "DELETE FROM " + table + " WHERE rowid IN (SELECT " + Q(src.Alias) + ".rowid" + fw + limit + ")";
-                return "DELETE FROM " + table + " WHERE EXISTS (SELECT 1" + fw + ")";
-            }
-            finally { applies.RemoveAt(applies.Count - 1); }
+            if (s.TopRowFilter != null || s.FromClause != null) throw Unsupported(s);
+            string where = s.WhereClause != null ? Bool(s.WhereClause.SearchCondition) : null;
+            return "DELETE FROM " + table + (where != null ? " WHERE " + where : "");
         }
 
         /// <summary>CREATE TABLE (or a table variable): SQLite column definitions; the declared type keeps the T-SQL name.</summary>
-        public string TableDefinition(string table, TableDefinition def, bool temp, out long seed)
+        public string TableDefinition(string table, TableDefinition def, bool temp)
         {
-            seed = 1;
             var parts = new List<string>();
-            string identity = null;
             foreach (var c in def.ColumnDefinitions)
             {
                 string name = c.ColumnIdentifier.Value;
@@ -866,11 +720,7 @@ namespace COSystemLib
                 var t = TSqlType.Parse(type);
                 var sb = new StringBuilder(Q(name)).Append(' ');
                 if (c.IdentityOptions != null)
-                {
-                    identity = name;
                     sb.Append("INTEGER PRIMARY KEY AUTOINCREMENT");
-                    if (c.IdentityOptions.IdentitySeed != null) seed = Convert.ToInt64(Scalar(c.IdentityOptions.IdentitySeed));
-                }
                 else
                 {
                     sb.Append(t.Length == int.MaxValue ? t.Name : type);
@@ -885,14 +735,6 @@ namespace COSystemLib
                     if (t.IsText) sb.Append(" COLLATE NOCASE");
                 }
                 parts.Add(sb.ToString());
-            }
-            foreach (var k in def.TableConstraints)
-            {
-                var u = k as UniqueConstraintDefinition;
-                if (u == null) continue;
-                var cols = u.Columns.Select(x => x.Column.MultiPartIdentifier.Identifiers.Last().Value).ToList();
-                if (u.IsPrimaryKey && cols.Count == 1 && cols[0].Equals(identity, StringComparison.OrdinalIgnoreCase)) continue;
-                parts.Add((u.IsPrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", cols.Select(Q)) + ")");
             }
             return "CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(table) + " (" + string.Join(", ", parts) + ")";
         }
