@@ -313,7 +313,7 @@ namespace RegisterManagerLib
 
 			string sql="insert into CRM_MessageSend(MessageID,Destination,MessageContent,SendTime) select 0,'{0}','{1}',getdate() ";
 			sql=string.Format(sql,Mobile.Replace("'","''"),(HtmlBody??"").Replace("'","''"));
-			COSystemLib.DataSource.Execute(sql,null);
+			re=COSystemLib.DataSource.Execute(sql,null);
 			if(re.Code>0)
 			{
 				re.Summary=Mobile;
@@ -613,9 +613,11 @@ namespace RegisterManagerLib
 			}
 			else
 			{
+				bool hasKey=strSql!="";
 				strSql="select ID from Register_Member where 1=1 "+strSql;
 				DataTable  dtt=new DataTable();
-				COSystemLib.DataSource.Query(strSql,null,dtt);
+				if(hasKey)
+					COSystemLib.DataSource.Query(strSql,null,dtt);
 				if(dtt!=null && dtt.Rows.Count>0)
 				{
 					strSql1="Begin Transaction \n"+
@@ -659,7 +661,7 @@ namespace RegisterManagerLib
 		public ReturnCode PassWord(string oldpassword,string password)
 		{
 			ReturnCode re=new ReturnCode();
-			DataTable dt=this.Query(" And A.ID="+System.Web.HttpContext.Current.Session["WEBUserID"].ToString())	;		
+			DataTable dt=this.Query(" And A.ID="+PublicFuction.CNullToInt64(System.Web.HttpContext.Current.Session["WEBUserID"]))	;		
 			if(dt.Rows.Count<1)
 			{
 					re.Code=-10;
@@ -686,7 +688,7 @@ namespace RegisterManagerLib
 		{
 			string strCondition = string.Empty;
 			if(!string.IsNullOrEmpty(ViewDept.Trim()))
-				strCondition += "  and map.ViewDept = " + ViewDept.Trim()+" \n";
+				strCondition += "  and map.ViewDept = " + PublicFuction.CNullToInt64(ViewDept.Trim())+" \n";
 			if(!string.IsNullOrEmpty(Content.Trim()))
 				strCondition += "  and e.Content like '%"+Content.Trim().Replace("'","''")+"%' \n";
 			if(!string.IsNullOrEmpty(EntAddress.Trim()))
@@ -697,9 +699,9 @@ namespace RegisterManagerLib
 			if(EndRegisterDate!="")
 				strCondition+=" and e.RegisterDate <='"+EndRegisterDate.ToString().Replace("'","''")+" 23:59:59' \n";
 			if(TrainingClassIDs!="")
-				strCondition+=" and d.ID in("+TrainingClassIDs+" ) \n";					
+				strCondition+=" and d.ID in("+NumberList(TrainingClassIDs)+" ) \n";					
 			if(Status!="")
-				strCondition+=" and e.Status in ("+Status+")\n";
+				strCondition+=" and e.Status in ("+NumberList(Status)+")\n";
             if (memberTypes !="")
             {
                 if (memberTypes == "1")
@@ -712,11 +714,11 @@ namespace RegisterManagerLib
                 }
             }
 			if(isHotels!="")
-				strCondition+=" and a.IsHotel in("+isHotels+") \n";
+				strCondition+=" and a.IsHotel in("+NumberList(isHotels)+") \n";
 			
 			string strOrderBy = string.Empty;
 
-			if(!string.IsNullOrEmpty(orderby))
+			if(!string.IsNullOrEmpty(orderby) && System.Text.RegularExpressions.Regex.IsMatch(orderby,@"^\s*[\w\.]+(\s+(asc|desc))?(\s*,\s*[\w\.]+(\s+(asc|desc))?)*\s*$",System.Text.RegularExpressions.RegexOptions.IgnoreCase))
 			{
 				strOrderBy = strOrderBy+" Order by "+orderby ;
 			}
@@ -731,6 +733,12 @@ namespace RegisterManagerLib
 			DataTable dt=new DataTable();
 			COSystemLib.DataSource.RunProc("Register_MemberRegister_QueryForReport",pl,dt);
 			return dt;
+		}
+
+		//逗号分隔的编号逐个转成数字，条件中只留数字
+		private static string NumberList(string ids)
+		{
+			return string.Join(",",Array.ConvertAll(ids.Split(','),id=>PublicFuction.CNullToInt64(id.Trim()).ToString()));
 		}
 
 		public DataTable GetMemberMobile(string QueryCondition)
@@ -782,7 +790,7 @@ namespace RegisterManagerLib
 			strSql.AppendLine("                 when yearsOld<=15 then '0-15'   when yearsOld<=20 then '16-20' when yearsOld<=25 then '21-25'");
 			strSql.AppendLine("                 when yearsOld<=30 then '26-30'  when yearsOld<=35 then '31-35' when yearsOld<=40 then '36-40'");
 			strSql.AppendLine("                 when yearsOld<=45 then '41-45'  when yearsOld<=50 then '46-50' when yearsOld<=55 then '51-55'");
-			strSql.AppendLine("                 when yearsOld<=60 then '55-60'  when yearsOld<=65 then '61-65' when yearsOld<=70 then '66-70'");
+			strSql.AppendLine("                 when yearsOld<=60 then '56-60'  when yearsOld<=65 then '61-65' when yearsOld<=70 then '66-70'");
 			strSql.AppendLine("                 when yearsold >70 and yearsold<=100 then '71-100'");
 			strSql.AppendLine("             end as Age,* ");
 			strSql.AppendLine("     from ( select  datediff(year,BirthDay,getdate()) as yearsOld,* from register_member z where 1=1 "+Condition+" ) a");

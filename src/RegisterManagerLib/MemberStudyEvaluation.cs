@@ -39,7 +39,14 @@ namespace RegisterManagerLib
         //删除
         public ReturnCode DeleteMore(string IDCollection)
         {
-            string sql = "delete from Register_MemberStudyEvaluation where ID in (" + IDCollection + ")";
+            ParameterList pl = new ParameterList();
+            string[] ids = (IDCollection ?? "").Split(',');
+            for (int i = 0; i < ids.Length; i++)
+            {
+                pl.addParameter("@ID" + i, SqlDbType.BigInt, 8, PublicFuction.CNullToInt64(ids[i]));
+                ids[i] = "@ID" + i;
+            }
+            string sql = "delete from Register_MemberStudyEvaluation where ID in (" + string.Join(",", ids) + ")";
 
             ReturnCode returnCodeBytes = new ReturnCode();
             try
@@ -49,7 +56,7 @@ namespace RegisterManagerLib
                     return returnCodeBytes;
                 }
 
-                returnCodeBytes = DataSource.Execute(sql.ToString(), null);
+                returnCodeBytes = DataSource.Execute(sql.ToString(), pl);
             }
             catch (Exception ex)
             {

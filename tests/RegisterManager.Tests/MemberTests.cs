@@ -71,6 +71,11 @@ namespace RegisterManager.Tests
             ht = new Hashtable { { "Mobile", "13900000002" }, { "MemberName", "Wang" } };
             member.AddOrEdit(ht, 0);
             Assert.Equal("Wang", member.GetMemberById(ht["ID"].ToString()).Rows[0]["MemberName"]);
+            ht = new Hashtable { { "Email", "new@x.cn" } };
+            member.AddOrEdit(ht, 0);
+            Assert.NotEqual(id, ht["ID"]);
+            Assert.Equal("Li", member.GetMemberById(id.ToString()).Rows[0]["MemberName"]);
+            Assert.Equal("new@x.cn", member.GetMemberById(ht["ID"].ToString()).Rows[0]["Email"]);
         }
 
         [Fact]
@@ -163,7 +168,7 @@ namespace RegisterManager.Tests
             Add("RegisterID", "wu", "PassWord", "pw7", "MemberName", "Wu", "Mobile", "13800000001");
             TestDb.Exec("insert into Report_Definition(MenuID,ReportName,Template) values('10100005','pwd','{MemberName} {DePassWord}')");
             Assert.Equal("13800000001", member.SendPassMobile("wu").Summary);
-            Assert.Equal(1, member.SendPassMobile("wu").Code);
+            Assert.Equal(100, member.SendPassMobile("wu").Code);
             ReturnCode re = member.SendPassMobile("wu");
             Assert.Equal(-10, re.Code);
             Assert.Equal("操作失败。原因：手机短信找回密码，24小时内最多发送2次", re.Summary);

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Xunit;
 
 namespace RegisterManager.Tests
@@ -12,8 +13,8 @@ namespace RegisterManager.Tests
             TestDb.Build("Review");
             TestDb.Exec("insert into System_Users(ID,UserName) values(5,'评审管理员')");
             var review = new RegisterManagerLib.Review.Review();
-            long first = review.AddReview("2024年度评优", 5, "'2024-01-01'", "'2024-02-01'", 1, "说明", 0);
-            long second = review.AddReview("第二次", 5, "'2024-03-01'", "'2024-04-01'", 0, "", 0);
+            long first = review.AddReview("2024年度评优", 5, "2024-01-01", "2024-02-01", 1, "说明", 0);
+            long second = review.AddReview("第二次", 5, "2024-03-01", "2024-04-01", 0, "", 0);
             Assert.True(review.UptReview(second, "第二次评优", 5, "2024-03-01", "2024-05-01", 0, "改", 9).Code > 0);
 
             DataSet ds = review.GetReview(1, 10, "", "");
@@ -21,7 +22,12 @@ namespace RegisterManager.Tests
             Assert.Equal("评审管理员", ds.Tables[0].Rows[0]["CreatorName"]);
             Assert.Equal("显示", ds.Tables[0].Rows[0]["isResultPublic"]);
             Assert.Equal(2, Convert.ToInt32(ds.Tables[1].Rows[0][0]));
+            ds = review.GetReview(1, 1, " and ResultPublic=0", "");
+            Assert.Equal(second, Convert.ToInt64(ds.Tables[0].Rows.Cast<DataRow>().Single()["ID"]));
+            ds = review.GetReview(1, 2, "", "ReviewName desc");
+            Assert.Equal(new[] { second, first }, ds.Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["ID"])));
 
+            Assert.Equal(new DateTime(2024, 1, 1), Convert.ToDateTime(review.GetSingleReview(" and Review.ID=" + first).Rows[0]["RegisterBeginDate"]));
             DataRow dr = review.GetSingleReview(" and Review.ID=" + second).Rows[0];
             Assert.Equal("第二次评优", dr["ReviewName"]);
             Assert.Equal(new DateTime(2024, 5, 1), Convert.ToDateTime(dr["RegisterEndDate"]));

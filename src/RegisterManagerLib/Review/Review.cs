@@ -16,9 +16,10 @@ namespace RegisterManagerLib.Review
             string _GetSql;
            
              _GetSql=@"select * from (select Review.*,users.UserName CreatorName,case Review.ResultPublic when 0then'不显示'when 1 then '显示'end isResultPublic,
-                               ROW_NUMBER() OVER( ORDER BY Review.ID"+(string.IsNullOrEmpty (OrderBy)?"":","+OrderBy)+@") indexNum
+                               ROW_NUMBER() OVER( ORDER BY "+(string.IsNullOrEmpty (OrderBy)?"":OrderBy+",")+@"Review.ID) indexNum
                                from Register_Review Review
-                               left join System_Users users on Review.Creator=users.ID) t
+                               left join System_Users users on Review.Creator=users.ID
+                               where 1=1 " + Condition + @") t
                                where indexNum between " + BeginIndex + " and " + EndIndex;
   
             _Sql = _GetSql + " " + _Count;
@@ -66,14 +67,17 @@ namespace RegisterManagerLib.Review
            ('" + SqlText(ReviewName) + @"'
            ,getdate()
            ,"+creatorid+ @"
-           ," + RegisterBeginDate + @"
-           ," + RegisterEndDate + @"
+           ,@RegisterBeginDate
+           ,@RegisterEndDate
            ," + ResultPublic + @"
            ,'"+SqlText(Mark)+ @"'  
            ,'"+FileID+@"')    
             select @@identity";
+            ParameterList parameters = new ParameterList();
+            parameters.addParameter("@RegisterBeginDate", RegisterBeginDate);
+            parameters.addParameter("@RegisterEndDate", RegisterEndDate);
             DataSet ds = new DataSet();
-            DataSource.Query(_AddSql, ds);
+            DataSource.Query(_AddSql, parameters, ds);
             long num = Int64.Parse(ds.Tables[0].Rows[0][0].ToString());
             return num;
 

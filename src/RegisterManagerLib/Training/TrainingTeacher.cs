@@ -106,6 +106,10 @@ namespace RegisterManagerLib.Training
                 }
                 idNames.Append(name);
             }
+            if (idNames.Length == 0)
+            {
+                return returnCode;
+            }
             returnCode = DataSource.Execute("Delete from Register_TrainingTeacher where id in(" + idNames.ToString() + ")", parameters);
             return returnCode;
         }
