@@ -29,7 +29,7 @@ namespace RegisterManager.Tests
             // houses 100+30+20 in two projects, one office of 50, two awards
             AssertMember("ManagerProjectNum=3 ManagerProjectArea=200 HouseProjectNum=2 HouseProjectArea=150 MutipleFloorArea=130 HighFloorArea=20 OfficeNum=1 OfficeArea=50 DemonstrationNum=2 DemonstrationCountryNum=1");
 
-            Assert.Equal(100, cm.SaveProjectItems(Project(id2, "P2b", "6#40#1#2019#1#a", ""), ref id2).Code);
+            Assert.Equal(100, cm.SaveProjectItems(Project(id2, "P2b", "6#40#1#2019#1#R&D", ""), ref id2).Code);
             AssertMember("ManagerProjectNum=3 ManagerProjectArea=190 HouseProjectNum=1 HighFloorArea=0 SchoolNum=1 SchoolArea=40 DemonstrationNum=1");
 
             Assert.Equal(100, cm.DelProject(id1).Code);
@@ -70,13 +70,18 @@ namespace RegisterManager.Tests
         [Fact]
         public void PrintFillsTheTemplateAndListsTheOtherContacts()
         {
-            TestDb.Exec(@"update Register_CompanyMember set OtherContact='<Root><Item ContactName=""Li"" ContactTelephone=""t1"" ContactMobile=""m1"" ContactMail=""e1"" ContactJob=""j1""/><Item ContactName=""Wu"" ContactTelephone=""t2"" ContactMobile=""m2"" ContactMail=""e2""/></Root>';
+            TestDb.Exec(@"update Register_CompanyMember set OtherContact='<Root><Item ContactName=""Li"" ContactTelephone=""t1"" ContactMobile=""m1"" ContactMail=""e1"" ContactJob=""j1""/><Item ContactName=""Wu"" ContactTelephone=""t2"" ContactMobile=""m2"" ContactMail=""e2""/><Item ContactName=""R&amp;D"" ContactTelephone="""" ContactMobile="""" ContactMail=""""/></Root>',ContactName='A&B';
                 insert into Report_Definition(ID,MenuID,ReportName,Template) values(7,'1055','中物协会员-企业基本情况','<b>{CompanyName}</b><i>{Contact2Name} {Contact2Job}</i>')");
             var cm = new CM();
             string others;
             Assert.Equal("<b>Acme</b><i>Li j1</i>", cm.GetPrint(1, "2", out others));
             Assert.Contains("<td id='td_3'>Li</td>", others);
             Assert.Contains("<td colspan='2'>e2</td>", others);
+            // what members typed is shown as text
+            Assert.Contains("<td id='td_3'>R&amp;D</td>", others);
+            cm.GetPrint(1, "23", out others);
+            Assert.Contains(">A&amp;B</td>", others);
+            Assert.Contains("<td>R&amp;D</td>", others);
             // no such member, and no definition for the local association form
             Assert.Contains("参数有误", cm.GetPrint(99, "2", out others));
             Assert.Contains("自定义报表未设置", cm.GetPrint(1, "22", out others));

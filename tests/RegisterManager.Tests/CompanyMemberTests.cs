@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Specialized;
 using System.Data;
+using System.Xml.Linq;
 using RegisterManager.CompanyMember;
 using Xunit;
 using CM = RegisterManager.CompanyMember.CompanyMember;
@@ -69,6 +70,13 @@ namespace RegisterManager.Tests
             Assert.Equal(0L, bad);
             Assert.Equal(0, cm.GetCompanyMember("2").Rows.Count);
             Assert.Equal(1, Count("Register_CompanyMember_Status"));
+
+            // a contact with an ampersand reads back; a later step keeps the contacts
+            long id3 = 0;
+            cm.Save(Form("step", "step1", "CompanyName", "A&B", "ContactName1", "Li", "ContactTelephone1", "1", "ContactMobile1", "3",
+                "ContactMail1", "a", "ContactJob1", "R&D"), ref id3, 3, 1);
+            Assert.True(cm.Save(Form("step", "step2", "EmployeeNum", "5"), ref id3, 3, 1, "admin", "").Code > 0);
+            Assert.Equal("R&D", XElement.Parse(cm.GetEntity(id3).OtherContact).Element("Item").Attribute("ContactJob").Value);
         }
 
         [Fact]

@@ -7,6 +7,8 @@ using System.Data;
 using System.Xml.Linq;
 using System.Collections.Specialized; 
 using System.Text.RegularExpressions;
+using System.Security;
+using System.Web;
 
 using COSystemLib;
 using COSystemLib.Base;
@@ -51,7 +53,7 @@ namespace RegisterManager.CompanyMember
                         StringBuilder otherStr = new StringBuilder("<Root>");
                         for (int i = 0; i < ContactNameArr.Length; i++)
                         {
-                            otherStr.AppendFormat("<Item ContactName=\"{0}\"  ContactTelephone=\"{1}\"  ContactMobile=\"{2}\"  ContactMail=\"{3}\" ContactJob=\"{4}\"/>", ContactNameArr[i], ContactTelephoneArr[i], ContactMobileArr[i], ContactMailArr[i], ContactJobArr[i]);
+                            otherStr.AppendFormat("<Item ContactName=\"{0}\"  ContactTelephone=\"{1}\"  ContactMobile=\"{2}\"  ContactMail=\"{3}\" ContactJob=\"{4}\"/>", SecurityElement.Escape(ContactNameArr[i]), SecurityElement.Escape(ContactTelephoneArr[i]), SecurityElement.Escape(ContactMobileArr[i]), SecurityElement.Escape(ContactMailArr[i]), SecurityElement.Escape(ContactJobArr[i]));
                         }
                         otherStr.Append("</Root>");
                         columnstr.Append("OtherContact,");
@@ -127,7 +129,7 @@ namespace RegisterManager.CompanyMember
                                     StringBuilder otherStr = new StringBuilder("<Root>");
                                     for (int i = 0; i < ContactNameArr.Length; i++)
                                     {
-                                        otherStr.AppendFormat("<Item ContactName=\"{0}\"  ContactTelephone=\"{1}\"  ContactMobile=\"{2}\"  ContactMail=\"{3}\"  ContactJob=\"{4}\"/>", ContactNameArr[i], ContactTelephoneArr[i], ContactMobileArr[i], ContactMailArr[i], ContactJobArr[i]);
+                                        otherStr.AppendFormat("<Item ContactName=\"{0}\"  ContactTelephone=\"{1}\"  ContactMobile=\"{2}\"  ContactMail=\"{3}\"  ContactJob=\"{4}\"/>", SecurityElement.Escape(ContactNameArr[i]), SecurityElement.Escape(ContactTelephoneArr[i]), SecurityElement.Escape(ContactMobileArr[i]), SecurityElement.Escape(ContactMailArr[i]), SecurityElement.Escape(ContactJobArr[i]));
                                     }
                                     otherStr.Append("</Root>");
                                     columnstr.Append("OtherContact=@OtherContact,");
@@ -236,7 +238,7 @@ namespace RegisterManager.CompanyMember
                             StringBuilder otherStr = new StringBuilder("<Root>");
                             for (int i = 0; i < ContactNameArr.Length; i++)
                             {
-                                otherStr.AppendFormat("<Item ContactName=\"{0}\"  ContactTelephone=\"{1}\"  ContactMobile=\"{2}\"  ContactMail=\"{3}\" ContactJob=\"{4}\"/>", ContactNameArr[i], ContactTelephoneArr[i], ContactMobileArr[i], ContactMailArr[i], ContactJobArr[i]);
+                                otherStr.AppendFormat("<Item ContactName=\"{0}\"  ContactTelephone=\"{1}\"  ContactMobile=\"{2}\"  ContactMail=\"{3}\" ContactJob=\"{4}\"/>", SecurityElement.Escape(ContactNameArr[i]), SecurityElement.Escape(ContactTelephoneArr[i]), SecurityElement.Escape(ContactMobileArr[i]), SecurityElement.Escape(ContactMailArr[i]), SecurityElement.Escape(ContactJobArr[i]));
                             }
                             otherStr.Append("</Root>");
                             columnstr.Append("OtherContact,");
@@ -306,13 +308,13 @@ namespace RegisterManager.CompanyMember
                         StringBuilder otherStr = new StringBuilder("<Root>");
                         for (int i = 0; i < ContactNameArr.Length; i++)
                         {
-                            otherStr.AppendFormat("<Item ContactName=\"{0}\"  ContactTelephone=\"{1}\"  ContactMobile=\"{2}\"  ContactMail=\"{3}\"  ContactJob=\"{4}\"/>", ContactNameArr[i], ContactTelephoneArr[i], ContactMobileArr[i], ContactMailArr[i], ContactJobArr[i]);
+                            otherStr.AppendFormat("<Item ContactName=\"{0}\"  ContactTelephone=\"{1}\"  ContactMobile=\"{2}\"  ContactMail=\"{3}\"  ContactJob=\"{4}\"/>", SecurityElement.Escape(ContactNameArr[i]), SecurityElement.Escape(ContactTelephoneArr[i]), SecurityElement.Escape(ContactMobileArr[i]), SecurityElement.Escape(ContactMailArr[i]), SecurityElement.Escape(ContactJobArr[i]));
                         }
                         otherStr.Append("</Root>");
                         columnstr.Append("OtherContact=@OtherContact,");
                         parameterList.addParameter("@OtherContact", otherStr.ToString());
                     }
-                    else
+                    else if (data["step"] == "step1")
                     {
                         StringBuilder otherStr = new StringBuilder("<Root>");
                         otherStr.Append("</Root>");
@@ -529,7 +531,7 @@ namespace RegisterManager.CompanyMember
             else
             {
 
-                string step = null;
+                string step = PublicFuction.CNullToStr(data["step"]);
                 
                 CompanyMemberEntity mod = null;
                 foreach (string key in data.AllKeys)
@@ -631,7 +633,7 @@ namespace RegisterManager.CompanyMember
                         StringBuilder otherStr = new StringBuilder("<Root>");
                         for (int i = 0; i < ContactNameArr.Length; i++)
                         {
-                            otherStr.AppendFormat("<Item ContactPanyName=\"{0}\"  ContactName=\"{1}\"  ContactMobile=\"{2}\"  />", ContactPanyNameArr[i], ContactNameArr[i], ContactMobileArr[i]);
+                            otherStr.AppendFormat("<Item ContactPanyName=\"{0}\"  ContactName=\"{1}\"  ContactMobile=\"{2}\"  />", SecurityElement.Escape(ContactPanyNameArr[i]), SecurityElement.Escape(ContactNameArr[i]), SecurityElement.Escape(ContactMobileArr[i]));
                         }
                         otherStr.Append("</Root>");
                         columnstr.Append("OtherContact,");
@@ -703,7 +705,7 @@ namespace RegisterManager.CompanyMember
                         StringBuilder otherStr = new StringBuilder("<Root>");
                         for (int i = 0; i < ContactNameArr.Length; i++)
                         {
-                            otherStr.AppendFormat("<Item ContactPanyName=\"{0}\"  ContactName=\"{1}\"  ContactMobile=\"{2}\"  />", ContactPanyNameArr[i], ContactNameArr[i], ContactMobileArr[i]);
+                            otherStr.AppendFormat("<Item ContactPanyName=\"{0}\"  ContactName=\"{1}\"  ContactMobile=\"{2}\"  />", SecurityElement.Escape(ContactPanyNameArr[i]), SecurityElement.Escape(ContactNameArr[i]), SecurityElement.Escape(ContactMobileArr[i]));
                         }
                         otherStr.Append("</Root>");
                         columnstr.Append("OtherContact=@OtherContact,");
@@ -810,7 +812,7 @@ namespace RegisterManager.CompanyMember
                         StringBuilder otherStr = new StringBuilder("<Root>");
                         for (int i = 0; i < SatisfiedFrequencyOtherArr.Length; i++)
                         {
-                            otherStr.AppendFormat("<Item SatisfiedFrequencyOther=\"{0}\"  SatisfiedContent=\"{1}\"  SatisfiedContentOther=\"{2}\"  EvaluatOrganizationOther=\"{3}\"  InvestCountry=\"{4}\"  />", SatisfiedFrequencyOtherArr[i], SatisfiedContentArr[i], SatisfiedContentOtherArr[i], EvaluatOrganizationOtherArr[i], InvestCountryArr[i]);
+                            otherStr.AppendFormat("<Item SatisfiedFrequencyOther=\"{0}\"  SatisfiedContent=\"{1}\"  SatisfiedContentOther=\"{2}\"  EvaluatOrganizationOther=\"{3}\"  InvestCountry=\"{4}\"  />", SecurityElement.Escape(SatisfiedFrequencyOtherArr[i]), SecurityElement.Escape(SatisfiedContentArr[i]), SecurityElement.Escape(SatisfiedContentOtherArr[i]), SecurityElement.Escape(EvaluatOrganizationOtherArr[i]), SecurityElement.Escape(InvestCountryArr[i]));
                         }
                         otherStr.Append("</Root>");
                         columnstr.Append("OtherContact,");
@@ -881,7 +883,7 @@ namespace RegisterManager.CompanyMember
                         StringBuilder otherStr = new StringBuilder("<Root>");
                         for (int i = 0; i < SatisfiedFrequencyOtherArr.Length; i++)
                         {
-                            otherStr.AppendFormat("<Item SatisfiedFrequencyOther=\"{0}\"  SatisfiedContent=\"{1}\"  SatisfiedContentOther=\"{2}\"  EvaluatOrganizationOther=\"{3}\"  InvestCountry=\"{4}\"  />", SatisfiedFrequencyOtherArr[i], SatisfiedContentArr[i], SatisfiedContentOtherArr[i], EvaluatOrganizationOtherArr[i], InvestCountryArr[i]);
+                            otherStr.AppendFormat("<Item SatisfiedFrequencyOther=\"{0}\"  SatisfiedContent=\"{1}\"  SatisfiedContentOther=\"{2}\"  EvaluatOrganizationOther=\"{3}\"  InvestCountry=\"{4}\"  />", SecurityElement.Escape(SatisfiedFrequencyOtherArr[i]), SecurityElement.Escape(SatisfiedContentArr[i]), SecurityElement.Escape(SatisfiedContentOtherArr[i]), SecurityElement.Escape(EvaluatOrganizationOtherArr[i]), SecurityElement.Escape(InvestCountryArr[i]));
                         }
                         otherStr.Append("</Root>");
                         columnstr.Append("OtherContact=@OtherContact,");
@@ -1157,7 +1159,7 @@ namespace RegisterManager.CompanyMember
                         string[] arrvalue = kv.Value.Split('|');
                         foreach (string avalue in arrvalue)
                         {
-                            string[] v = avalue.Split('#');
+                            string[] v = SecurityElement.Escape(avalue).Split('#');
                             otherStr.AppendFormat("<Item PropertyType=\"{0}\" buildArea=\"{1}\" CostStandard=\"{2}\" AdjustYear=\"{3}\" AdjustCost=\"{4}\" AdjustRemark=\"{5}\"/>", v[0], v[1], v[2], v[3], v[4], v[5]);
                         }
                         otherStr.Append("</Root>");
@@ -1222,7 +1224,7 @@ namespace RegisterManager.CompanyMember
             }
             else
             {
-                sql = "update Register_CompanyMemberNewProject set CompanyMemberId=@CompanyMemberId,ProjectName=@ProjectName,\r\n                      PropertyType=@PropertyType,buildArea=@buildArea,CostStandard=@CostStandard,CostPercent=@CostPercent,\r\n                  CostType=@CostType,QwnersCommittee=@QwnersCommittee where id=@id";
+                sql = "update Register_CompanyMemberNewProject set CompanyMemberId=@CompanyMemberId,Province=@Province,City=@City,ProjectName=@ProjectName,\r\n                      PropertyType=@PropertyType,buildArea=@buildArea,CostStandard=@CostStandard,CostPercent=@CostPercent,\r\n                  CostType=@CostType,QwnersCommittee=@QwnersCommittee where id=@id";
             }
             DataTable dt = new DataTable();
             ReturnCode rc = DataSource.Query(sql, parameter, dt);
@@ -2026,7 +2028,7 @@ namespace RegisterManager.CompanyMember
                     {
                         foreach (var item in books)
                         {
-                            newstr.AppendFormat(" <tr>\r\n                        <td id='td_1' rowspan='3'>联系人</td>\r\n                        <td id='td_2'>姓 名</td>\r\n                        <td id='td_3'>{0}</td>\r\n                        <td class='style5' colspan='2'>电 话</td>\r\n                        <td colspan='2'>{1}</td>\r\n                    </tr>\r\n                    <tr>\r\n                        <td>手 机</td>\r\n                        <td>{2}</td>\r\n                        <td colspan='2'>邮 箱</td>\r\n                        <td colspan='2'>{3}</td>\r\n                    </tr>\r\n                    <tr>\r\n                        <td>职位</td>\r\n                        <td colspan='5'>{4}</td>\r\n                    </tr>\r\n", item.Attribute("ContactName").Value, item.Attribute("ContactTelephone").Value, item.Attribute("ContactMobile").Value, item.Attribute("ContactMail").Value, item.Attribute("ContactJob")!=null ? item.Attribute("ContactJob").Value:"");
+                            newstr.AppendFormat(" <tr>\r\n                        <td id='td_1' rowspan='3'>联系人</td>\r\n                        <td id='td_2'>姓 名</td>\r\n                        <td id='td_3'>{0}</td>\r\n                        <td class='style5' colspan='2'>电 话</td>\r\n                        <td colspan='2'>{1}</td>\r\n                    </tr>\r\n                    <tr>\r\n                        <td>手 机</td>\r\n                        <td>{2}</td>\r\n                        <td colspan='2'>邮 箱</td>\r\n                        <td colspan='2'>{3}</td>\r\n                    </tr>\r\n                    <tr>\r\n                        <td>职位</td>\r\n                        <td colspan='5'>{4}</td>\r\n                    </tr>\r\n", HttpUtility.HtmlEncode(item.Attribute("ContactName").Value), HttpUtility.HtmlEncode(item.Attribute("ContactTelephone").Value), HttpUtility.HtmlEncode(item.Attribute("ContactMobile").Value), HttpUtility.HtmlEncode(item.Attribute("ContactMail").Value), item.Attribute("ContactJob")!=null ? HttpUtility.HtmlEncode(item.Attribute("ContactJob").Value):"");
                         }
                     }
                    
@@ -2044,7 +2046,7 @@ namespace RegisterManager.CompanyMember
             if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
             {
                 dr = dt.Rows[0];
-                otherStr = "<tr><td style='width:250px;max-width:250px;'>" + (PublicFuction.CNullToStr(dr["ContactOtherJobTitle"]) != "" ? PublicFuction.CNullToStr(dr["ContactOtherJobTitle"]) : "&nbsp;") + "</td><td style='width:180px;max-width:180px;'>" + (PublicFuction.CNullToStr(dr["ContactName"]) != "" ? PublicFuction.CNullToStr(dr["ContactName"]) : "&nbsp;") + "</td><td  style='width:200px;max-width:200px;'>" + (PublicFuction.CNullToStr(dr["ContactMobile"]) != "" ? PublicFuction.CNullToStr(dr["ContactMobile"]) : "&nbsp;") + "</td></tr>";
+                otherStr = "<tr><td style='width:250px;max-width:250px;'>" + (PublicFuction.CNullToStr(dr["ContactOtherJobTitle"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["ContactOtherJobTitle"])) : "&nbsp;") + "</td><td style='width:180px;max-width:180px;'>" + (PublicFuction.CNullToStr(dr["ContactName"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["ContactName"])) : "&nbsp;") + "</td><td  style='width:200px;max-width:200px;'>" + (PublicFuction.CNullToStr(dr["ContactMobile"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["ContactMobile"])) : "&nbsp;") + "</td></tr>";
             }
             if (dr != null)
             {
@@ -2058,7 +2060,7 @@ namespace RegisterManager.CompanyMember
                     {
                         foreach (var item in books)
                         {
-                            newstr.AppendFormat(" <tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>", item.Attribute("ContactPanyName") != null ? item.Attribute("ContactPanyName").Value : "&nbsp;", item.Attribute("ContactName") != null ? item.Attribute("ContactName").Value : "&nbsp;", item.Attribute("ContactMobile") != null ? item.Attribute("ContactMobile").Value : "&nbsp;");
+                            newstr.AppendFormat(" <tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>", item.Attribute("ContactPanyName") != null ? HttpUtility.HtmlEncode(item.Attribute("ContactPanyName").Value) : "&nbsp;", item.Attribute("ContactName") != null ? HttpUtility.HtmlEncode(item.Attribute("ContactName").Value) : "&nbsp;", item.Attribute("ContactMobile") != null ? HttpUtility.HtmlEncode(item.Attribute("ContactMobile").Value) : "&nbsp;");
                         }
                     }
                     otherStr += newstr.ToString();
@@ -2074,7 +2076,7 @@ namespace RegisterManager.CompanyMember
             if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
             {
                 dr = dt.Rows[0];
-                otherStr = "<tr><td style='width:250px;max-width:250px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedFrequencyOther"]) != "" ? PublicFuction.CNullToStr(dr["SatisfiedFrequencyOther"]) : "&nbsp;") + "</td><td style='width:180px;max-width:180px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedContent"]) != "" ? PublicFuction.CNullToStr(dr["SatisfiedContent"]) : "&nbsp;") + "</td><td  style='width:200px;max-width:200px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedContentOther"]) != "" ? PublicFuction.CNullToStr(dr["SatisfiedContentOther"]) : "&nbsp;") + "</td></tr>";
+                otherStr = "<tr><td style='width:250px;max-width:250px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedFrequencyOther"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["SatisfiedFrequencyOther"])) : "&nbsp;") + "</td><td style='width:180px;max-width:180px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedContent"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["SatisfiedContent"])) : "&nbsp;") + "</td><td  style='width:200px;max-width:200px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedContentOther"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["SatisfiedContentOther"])) : "&nbsp;") + "</td></tr>";
             }
             if (dr != null)
             {
@@ -2088,7 +2090,7 @@ namespace RegisterManager.CompanyMember
                     {
                         foreach (var item in books)
                         {
-                            newstr.AppendFormat(" <tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>", item.Attribute("ContactPanyName") != null ? item.Attribute("ContactPanyName").Value : "&nbsp;", item.Attribute("ContactName") != null ? item.Attribute("ContactName").Value : "&nbsp;", item.Attribute("ContactMobile") != null ? item.Attribute("ContactMobile").Value : "&nbsp;");
+                            newstr.AppendFormat(" <tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>", item.Attribute("ContactPanyName") != null ? HttpUtility.HtmlEncode(item.Attribute("ContactPanyName").Value) : "&nbsp;", item.Attribute("ContactName") != null ? HttpUtility.HtmlEncode(item.Attribute("ContactName").Value) : "&nbsp;", item.Attribute("ContactMobile") != null ? HttpUtility.HtmlEncode(item.Attribute("ContactMobile").Value) : "&nbsp;");
                         }
                     }
                     otherStr += newstr.ToString();
@@ -2104,7 +2106,7 @@ namespace RegisterManager.CompanyMember
             if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
             {
                 dr = dt.Rows[0];
-                otherStr = "<tr><td style='width:180px;max-width:180px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedFrequencyOther"]) != "" ? PublicFuction.CNullToStr(dr["SatisfiedFrequencyOther"]) : "&nbsp;") + "</td><td style='width:180px;max-width:180px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedContent"]) != "" ? PublicFuction.CNullToStr(dr["SatisfiedContent"]) : "&nbsp;") + "</td><td style='width:140px;max-width:140px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedContentOther"]) != "" ? PublicFuction.CNullToStr(dr["SatisfiedContentOther"]) : "&nbsp;") + "</td><td style='width:90px;max-width:90px;'>" + (PublicFuction.CNullToStr(dr["EvaluatOrganizationOther"]) != "" ? PublicFuction.CNullToStr(dr["EvaluatOrganizationOther"]) : "&nbsp;") + "</td><td  style='width:90px;max-width:90px;'>" + (PublicFuction.CNullToStr(dr["InvestCountry"]) != "" ? PublicFuction.CNullToStr(dr["InvestCountry"]) : "&nbsp;") + "</td></tr>";
+                otherStr = "<tr><td style='width:180px;max-width:180px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedFrequencyOther"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["SatisfiedFrequencyOther"])) : "&nbsp;") + "</td><td style='width:180px;max-width:180px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedContent"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["SatisfiedContent"])) : "&nbsp;") + "</td><td style='width:140px;max-width:140px;'>" + (PublicFuction.CNullToStr(dr["SatisfiedContentOther"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["SatisfiedContentOther"])) : "&nbsp;") + "</td><td style='width:90px;max-width:90px;'>" + (PublicFuction.CNullToStr(dr["EvaluatOrganizationOther"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["EvaluatOrganizationOther"])) : "&nbsp;") + "</td><td  style='width:90px;max-width:90px;'>" + (PublicFuction.CNullToStr(dr["InvestCountry"]) != "" ? HttpUtility.HtmlEncode(PublicFuction.CNullToStr(dr["InvestCountry"])) : "&nbsp;") + "</td></tr>";
             }
             if (dr != null)
             {
@@ -2118,7 +2120,7 @@ namespace RegisterManager.CompanyMember
                     {
                         foreach (var item in books)
                         {
-                            newstr.AppendFormat(" <tr><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td><td>{4}</td></tr>", item.Attribute("SatisfiedFrequencyOther") != null ? item.Attribute("SatisfiedFrequencyOther").Value : "&nbsp;", item.Attribute("SatisfiedContent") != null ? item.Attribute("SatisfiedContent").Value : "&nbsp;", item.Attribute("SatisfiedContentOther") != null ? item.Attribute("SatisfiedContentOther").Value : "&nbsp;", item.Attribute("EvaluatOrganizationOther") != null ? item.Attribute("EvaluatOrganizationOther").Value : "&nbsp;", item.Attribute("InvestCountry") != null ? item.Attribute("InvestCountry").Value : "&nbsp;");
+                            newstr.AppendFormat(" <tr><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td><td>{4}</td></tr>", item.Attribute("SatisfiedFrequencyOther") != null ? HttpUtility.HtmlEncode(item.Attribute("SatisfiedFrequencyOther").Value) : "&nbsp;", item.Attribute("SatisfiedContent") != null ? HttpUtility.HtmlEncode(item.Attribute("SatisfiedContent").Value) : "&nbsp;", item.Attribute("SatisfiedContentOther") != null ? HttpUtility.HtmlEncode(item.Attribute("SatisfiedContentOther").Value) : "&nbsp;", item.Attribute("EvaluatOrganizationOther") != null ? HttpUtility.HtmlEncode(item.Attribute("EvaluatOrganizationOther").Value) : "&nbsp;", item.Attribute("InvestCountry") != null ? HttpUtility.HtmlEncode(item.Attribute("InvestCountry").Value) : "&nbsp;");
                         }
                     }
                     otherStr += newstr.ToString();
