@@ -76,6 +76,12 @@ namespace RegisterManager.Tests
             Assert.Equal(100, dev.del("2").Code);
             Assert.Empty(dev.GetProjectsByDevelopId(id2).Rows);
             Assert.Single(dev.GetAllCompanyDeveloperInfo("").Rows);
+
+            // a project with no sub-items, and a remark with an ampersand
+            Project("", id, "P3", "GZ", "", "");
+            Project("", id, "P4", "GZ", "4#30#0#0#0#R&D#0", "");
+            row = dev.GetCompanyDeveloperInfoById(id).Rows[0];
+            Assert.Equal(new[] { 2m, 1m }, new[] { Dec(row, "ManagerProjectNum"), Dec(row, "OfficeNum") });
         }
 
         [Fact]
@@ -101,6 +107,10 @@ namespace RegisterManager.Tests
             Assert.Equal("Beta", ds.Tables[0].Rows[0]["CompanyName"]);
             Assert.Equal(5m, Convert.ToDecimal(ds.Tables[0].Rows[1]["AddSorce"]));
             Assert.Equal(2, Convert.ToInt32(ds.Tables[1].Rows[0][0]));
+            ds = new DataSet();
+            dev.SearchReviewRank(1, 1, " and ReviewRank.ReviewID=1", ds);
+            Assert.Equal("Acme", ds.Tables[0].Rows[0]["CompanyName"]);
+            Assert.Single(ds.Tables[0].Rows);
         }
 
         private static ParameterList Bill(string registId)

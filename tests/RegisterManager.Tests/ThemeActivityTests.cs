@@ -43,6 +43,10 @@ namespace RegisterManager.Tests
             items = theme.GetActivityItem("1");
             Assert.Equal("1:HZ,3:GZ", items.Rows[0]["ID"] + ":" + items.Rows[0]["City"] + "," + items.Rows[1]["ID"] + ":" + items.Rows[1]["City"]);
             Assert.Equal("Acme Ltd", Value("select CompanyName from Register_ThemeActivity where ID=1"));
+
+            ht["Content"] = "R&D,\"Green\" week";
+            Assert.Equal(100, theme.Save(ht, ref id, 9).Code);
+            Assert.Equal("\"Green\" week", theme.GetActivityItem("1").Rows[1]["Content"]);
         }
 
         [Fact]

@@ -291,14 +291,14 @@ namespace RegisterManager.Activity
                     str1.Append(var.Key + (string.IsNullOrEmpty(var.Value) ? "=NULL" : "=@" + var.Key) + @",");
                 }
                 
-                if (var.Key == "SonProperty")
+                if (var.Key == "SonProperty" && !string.IsNullOrEmpty(var.Value))
                 {
                     System.Text.StringBuilder newxmlstr = new System.Text.StringBuilder("<Root>");
                     string[] temparr = var.Value.Split('|');
 
                     foreach (string temp in temparr)
                     {
-                        string[] tempv = temp.Split('#');
+                        string[] tempv = System.Security.SecurityElement.Escape(temp).Split('#');
                         newxmlstr.AppendFormat("<Item PropertyType=\"{0}\" buildArea=\"{1}\" CostStandard=\"{2}\" AdjustYear=\"{3}\" AdjustCost=\"{4}\" AdjustRemark=\"{5}\" HouseFold=\"{6}\"/>", tempv[0], tempv[1], tempv[2], tempv[3], tempv[4], tempv[5],tempv[6]);
                     }
 
@@ -369,6 +369,8 @@ namespace RegisterManager.Activity
                     DataTable dt = ds.Tables[0];
                     foreach (DataRow dr in dt.Rows)
                     {
+                        if (string.IsNullOrEmpty(PublicFuction.CNullToStr(dr["SonProperty"])))
+                            continue;
                         XElement xe = XElement.Parse(PublicFuction.CNullToStr(dr["SonProperty"]));
                         IEnumerable<XElement> coll = xe.Elements();
                         if (coll != null)
@@ -720,7 +722,7 @@ namespace RegisterManager.Activity
             left join Register_CompanyMember Company on Company.MemberID=ReviewRank.CompanyMemberID
             where  1=1 {2}
             )rankRst   
-            where ({0}=0 or num between {1}*{0} and {0}*({1}+1) )   order by rankRst.num
+            where ({0}=0 or num between {1}*{0}+1 and {0}*({1}+1) )   order by rankRst.num
 
 
             select count(ReviewRank.id)

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security;
 using System.Text;
 using COSystemLib.Base;
 using System.Data;
@@ -76,15 +77,15 @@ namespace RegisterManager.Activity
                 for (int i = 0; i < ItemIDs.Length; i++)
                 {
                     ItemStr.Append("<item");
-                    ItemStr.AppendFormat(@" ID=""{0}"" ", ItemIDs[i]);
-                    ItemStr.AppendFormat(@" City=""{0}"" ", Citys[i]);
-                    ItemStr.AppendFormat(@" AreaName=""{0}"" ", AreaNames[i]);
-                    ItemStr.AppendFormat(@" Content=""{0}"" ", Contents[i]);
-                    ItemStr.AppendFormat(@" ContentDate=""{0}""", ContentDates[i]);
-                    ItemStr.AppendFormat(@" OtherUnit=""{0}"" ", OtherUnits[i]);
-                    ItemStr.AppendFormat(@" ItemType=""{0}"" ", ItemTypes[i]);
-                    ItemStr.AppendFormat(@" Contacter=""{0}"" ", Contacters[i]);
-                    ItemStr.AppendFormat(@" Telephone=""{0}"" />", Telephones[i]);
+                    ItemStr.AppendFormat(@" ID=""{0}"" ", SecurityElement.Escape(ItemIDs[i]));
+                    ItemStr.AppendFormat(@" City=""{0}"" ", SecurityElement.Escape(Citys[i]));
+                    ItemStr.AppendFormat(@" AreaName=""{0}"" ", SecurityElement.Escape(AreaNames[i]));
+                    ItemStr.AppendFormat(@" Content=""{0}"" ", SecurityElement.Escape(Contents[i]));
+                    ItemStr.AppendFormat(@" ContentDate=""{0}""", SecurityElement.Escape(ContentDates[i]));
+                    ItemStr.AppendFormat(@" OtherUnit=""{0}"" ", SecurityElement.Escape(OtherUnits[i]));
+                    ItemStr.AppendFormat(@" ItemType=""{0}"" ", SecurityElement.Escape(ItemTypes[i]));
+                    ItemStr.AppendFormat(@" Contacter=""{0}"" ", SecurityElement.Escape(Contacters[i]));
+                    ItemStr.AppendFormat(@" Telephone=""{0}"" />", SecurityElement.Escape(Telephones[i]));
                 }
             }
             ItemStr.Append("</root>");
