@@ -580,7 +580,6 @@ GO
 CREATE TABLE [Register_CompanyProjectRalvario] (
     ID bigint IDENTITY(1,1) PRIMARY KEY,
     [CompanyMemberID] bigint NULL,
-    [IntegrityID] bigint NULL,
     [ProjectName] nvarchar(200) NULL,
     [ProjectType] nvarchar(50) NULL,
     [Area] decimal(18,2) NULL,

@@ -58,6 +58,10 @@ namespace RegisterManager.Tests
             Assert.Equal("常务理事", mine.Rows[0]["MemberTypeName"]);
             Assert.Equal("总经理", mine.Rows[0]["DutyJobTitle"]);
             Assert.Equal("一级", mine.Rows[0]["ConstructionQualityName"]);
+
+            // no approved executive council record left: the status points at the council one
+            Assert.True(rec.Del(exec.ToString()).Code > 0);
+            Assert.Equal(new[] { 0L, council }, new[] { Convert.ToInt64(StatusRow()["EexCouncilID"]), Convert.ToInt64(StatusRow()["CouncilID"]) });
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace RegisterManager.Tests
             TestDb.Exec(@"insert into WEB_Resource(Title) values('Old'),('Integrity 2020');
                 insert into Register_CompanyMember(MemberID,CompanyName) values(5,'Acme');
                 insert into Register_CompanyHonorRalvario(CompanyMemberID,RespectName,Degree,DepartName) values(5,'Star','A','Bureau'),(6,'Other','B','X');
-                insert into Register_CompanyProjectRalvario(CompanyMemberID,IntegrityID,ProjectName,Area) values(5,1,'Garden',1200.5)");
+                insert into Register_CompanyProjectRalvario(CompanyMemberID,ProjectName,Area) values(5,'Garden',1200.5)");
         }
 
         [Fact]
@@ -46,6 +46,7 @@ namespace RegisterManager.Tests
             Assert.Equal("Tower B", projects.Rows[0]["ProjectName"]);
             Assert.Equal(2, ia.GetHonorByIntegrityID(" and c.ResourceID=2").Rows.Count);
             Assert.Equal("Garden", ia.GetProjectByIntegrityID(" and c.ResourceID=2").Rows[0]["ProjectName"]);
+            Assert.Equal(2, ia.GetProjectByIntegrityID(" and c.ResourceID=2").Rows.Count);
             DataRow report = ia.GetIntegrityList(" and b.MemberID=5").Rows[0];
             Assert.Equal("Integrity 2020 " + id, report["Title"] + " " + report["ID"]);
             Assert.Equal("Integrity 2020", ia.GetIntegrityNewList(" and b.MemberID=5").Rows[0]["Title"]);

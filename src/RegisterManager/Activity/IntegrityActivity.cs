@@ -76,7 +76,7 @@ namespace RegisterManager.Activity
         /// <returns></returns>
         public DataTable GetProjectByIntegrityID(string contion)
         {
-            string sql = @"select a.* from Register_CompanyProjectRalvario a
+            string sql = @"select a.* from Register_IntegrityProject a
                                      inner join Register_IntegrityActivity b on b.ID=a.IntegrityID
                                      inner join Register_WebResourceActivity c on c.ID=b.WebResourceActivityID
                                      where 1=1 " + contion;

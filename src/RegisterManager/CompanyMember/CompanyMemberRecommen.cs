@@ -132,8 +132,8 @@ namespace RegisterManager.CompanyMember
             COSystemLib.Base.ReturnCode r = DataSource.Execute(@"declare @MemberID bigint,@EexCouncilID bigint,@CouncilID bigint
                                                                         select @MemberID=MemberID from Register_CompanyMemberRecommen where ID = @ID
                                                                         delete from Register_CompanyMemberRecommen where ID = @ID
-                                                                        select @EexCouncilID=MAX(ID) from Register_CompanyMemberRecommen where MemberType=6 and status=7 and MemberID=@MemberID
-                                                                        select @CouncilID=MAX(ID) from Register_CompanyMemberRecommen where MemberType=5 and status=7 and MemberID=@MemberID
+                                                                        select @EexCouncilID=ISNULL(MAX(ID),0) from Register_CompanyMemberRecommen where MemberType=6 and status=7 and MemberID=@MemberID
+                                                                        select @CouncilID=ISNULL(MAX(ID),0) from Register_CompanyMemberRecommen where MemberType=5 and status=7 and MemberID=@MemberID
                                                                         if(@EexCouncilID>@CouncilID and @EexCouncilID>0)
                                                                         Begin
                                                                            update Register_CompanyMember_Status set GeneralStatus=1,CouncilID=0,EexCouncilID=@EexCouncilID where MemberID=@MemberID
